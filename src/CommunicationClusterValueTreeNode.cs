@@ -66,6 +66,7 @@ namespace torneTec.SystemDesk.Entities.Topology
             this.channels.Owner = this;
             this.channels.LazyLoading = true;
             this.channels.CreateEntity = AddChannel;
+            this.addChannelGuiCommand = new GuiCommand(Properties.Resources.AddChannelMenuItem, Properties.Resources.AddChannelMenuDescription, Properties.Resources.AddChannelMenuToolTip, (sender, e) => this.channels.AddNewEntity());
 
             this.ecus = new FilteredEntityTreeNodeCollection<EcuInstanceReferenceTreeNode, EcuInstanceValue>(Properties.Resources.EcusFolderName, 0, FindMatchingEcus);
             this.ecus.Owner = this;

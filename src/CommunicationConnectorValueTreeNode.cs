@@ -16,7 +16,6 @@ using torneTec.SystemDesk.Entities.EntityFoundation.Collections;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using torneTec.SystemDesk.Entities.Projects.Clipboard;
 using torneTec.SystemDesk.Entities.Topology.Properties;
-using torneTec.SystemDesk.ScalableUI;
 using torneTec.SystemDesk.Entities.EcuConfigurations;
 using torneTec.SystemDesk.Entities.Systems;
 
@@ -57,26 +56,32 @@ namespace torneTec.SystemDesk.Entities.Topology
             this.inFramePorts = new EntityTreeNodeCollection<FramePortValueTreeNode, FramePortValue>(Resources.FramePortsFolderName, 0);
             this.inFramePorts.LazyLoading = true;
             this.inFramePorts.CreateEntity = AddInFramePort;
+            this.addInFramePortGuiCommand = new GuiCommand(Resources.AddInFramePortMenuItem, Resources.AddInFramePortMenuDescription, Resources.AddInFramePortMenuToolTip, (sender, e) => this.inFramePorts.AddNewEntity());
 
             this.inPduPorts = new EntityTreeNodeCollection<IPduPortValueTreeNode, IPduPortValue>(Resources.IPduPortsFolderName, 0);
             this.inPduPorts.LazyLoading = true;
             this.inPduPorts.CreateEntity = AddInPduPort;
+            this.addInPduPortGuiCommand = new GuiCommand(Resources.AddInPduPortMenuItem, Resources.AddInPduPortMenuDescription, Resources.AddInPduPortMenuToolTip, (sender, e) => this.inPduPorts.AddNewEntity());
 
             this.inSignalPorts = new EntityTreeNodeCollection<SignalPortValueTreeNode, SignalPortValue>(Resources.SignalPortsFolderName, 0);
             this.inSignalPorts.LazyLoading = true;
             this.inSignalPorts.CreateEntity = AddInSignalPort;
+            this.addInSignalPortGuiCommand = new GuiCommand(Resources.AddInSignalPortMenuItem, Resources.AddInSignalPortMenuDescription, Resources.AddInSignalPortMenuToolTip, (sender, e) => this.inSignalPorts.AddNewEntity());
 
             this.outFramePorts = new EntityTreeNodeCollection<FramePortValueTreeNode, FramePortValue>(Resources.FramePortsFolderName, 0);
             this.outFramePorts.LazyLoading = true;
             this.outFramePorts.CreateEntity = AddOutFramePort;
+            this.addOutFramePortGuiCommand = new GuiCommand(Resources.AddOutFramePortMenuItem, Resources.AddOutFramePortMenuDescription, Resources.AddOutFramePortMenuToolTip, (sender, e) => this.outFramePorts.AddNewEntity());
 
             this.outPduPorts = new EntityTreeNodeCollection<IPduPortValueTreeNode, IPduPortValue>(Resources.IPduPortsFolderName, 0);
             this.outPduPorts.LazyLoading = true;
             this.outPduPorts.CreateEntity = AddOutPduPort;
+            this.addOutPduPortGuiCommand = new GuiCommand(Resources.AddOutPduPortMenuItem, Resources.AddOutPduPortMenuDescription, Resources.AddOutPduPortMenuToolTip, (sender, e) => this.outPduPorts.AddNewEntity());
 
             this.outSignalPorts = new EntityTreeNodeCollection<SignalPortValueTreeNode, SignalPortValue>(Resources.SignalPortsFolderName, 0);
             this.outSignalPorts.LazyLoading = true;
             this.outSignalPorts.CreateEntity = AddOutSignalPort;
+            this.addOutSignalPortGuiCommand = new GuiCommand(Resources.AddOutSignalPortMenuItem, Resources.AddOutSignalPortMenuDescription, Resources.AddOutSignalPortMenuToolTip, (sender, e) => this.outSignalPorts.AddNewEntity());
 
             this.AttachToPasteEventHandler(CutCopyPaste);
         }

@@ -2,7 +2,6 @@ using DevExpress.XtraTreeList.Nodes;
 using torneTec.SystemDesk.Components;
 using torneTec.SystemDesk.Entities;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
-using torneTec.SystemDesk.Entities.EntityFoundation.TreeNodes;
 
 namespace torneTec.SystemDesk.Entities.Topology
 {

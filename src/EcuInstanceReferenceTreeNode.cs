@@ -4,7 +4,6 @@ using DevExpress.XtraTreeList.Nodes;
 using torneTec.SystemDesk.Components;
 using torneTec.SystemDesk.Entities.EntityFoundation.Collections;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
-using torneTec.SystemDesk.Entities.EntityFoundation.TreeNodes;
 
 namespace torneTec.SystemDesk.Entities.Topology
 {
@@ -47,7 +46,21 @@ namespace torneTec.SystemDesk.Entities.Topology
         /// <returns>True, if the communication controller can be added.</returns>
         private  bool FindMatchingControllers(CommunicationControllerValue controller)
         {
-			return false;
+            FindReferencedCluster();
+            if (referencedCluster is CanClusterValue)
+            {
+                return controller is CanCommunicationControllerValue;
+            }
+            if (referencedCluster is LinClusterValue)
+            {
+                return controller is LinMasterValue || controller is LinSlaveValue;
+            }
+            if (referencedCluster is FlexrayClusterValue)
+            {
+                return controller is FlexrayCommunicationControllerValue;
+            }
+            // A plain cluster takes only plain controllers.
+            return referencedCluster != null && controller.GetType() == typeof(CommunicationControllerValue);
         }
 
         /// <summary>

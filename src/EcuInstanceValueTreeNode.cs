@@ -42,21 +42,31 @@ namespace torneTec.SystemDesk.Entities.Topology
             controllers.Owner = this;
             controllers.LazyLoading = true;
             controllers.CreateEntity = new EntityTreeNodeCollection<CommunicationControllerValueTreeNode, CommunicationControllerValue>.CreateEntityDelegate(AddController);
+            addControllerGuiCommand = new GuiCommand(Properties.Resources.AddControllerMenuItem, Properties.Resources.AddControllerMenuDescription, Properties.Resources.AddControllerMenuToolTip, (sender, e) => controllers.AddNewEntity());
+            addCanControllerGuiCommand = new GuiCommand(Properties.Resources.AddCanControllerMenuItem, Properties.Resources.AddCanControllerMenuDescription, Properties.Resources.AddCanControllerMenuToolTip, addCanControllerGuiCommand_PrimaryEventHandler);
+            addLinMasterControllerGuiCommand = new GuiCommand(Properties.Resources.AddLinMasterControllerMenuItem, Properties.Resources.AddLinMasterControllerMenuDescription, Properties.Resources.AddLinMasterControllerMenuToolTip, addLinMasterControllerGuiCommand_PrimaryEventHandler);
+            addLinSlaveControllerGuiCommand = new GuiCommand(Properties.Resources.AddLinSlaveControllerMenuItem, Properties.Resources.AddLinSlaveControllerMenuDescription, Properties.Resources.AddLinSlaveControllerMenuToolTip, addLinSlaveControllerGuiCommand_PrimaryEventHandler);
+            addFlexRayControllerGuiCommand = new GuiCommand(Properties.Resources.AddFlexRayControllerMenuItem, Properties.Resources.AddFlexRayControllerMenuDescription, Properties.Resources.AddFlexRayControllerMenuToolTip, addFlexRayControllerGuiCommand_PrimaryEventHandler);
 
             connectors = new EntityTreeNodeCollection<CommunicationConnectorValueTreeNode, CommunicationConnectorValue>(Properties.Resources.ConnectorsFolderName, 0);
             connectors.Owner = this;
             connectors.LazyLoading = true;
             connectors.CreateEntity = new EntityTreeNodeCollection<CommunicationConnectorValueTreeNode, CommunicationConnectorValue>.CreateEntityDelegate(AddConnector);
+            addConnectorGuiCommand = new GuiCommand(Properties.Resources.AddConnectorMenuItem, Properties.Resources.AddConnectorMenuDescription, Properties.Resources.AddConnectorMenuToolTip, (sender, e) => connectors.AddNewEntity());
+            addCanConnectorGuiCommand = new GuiCommand(Properties.Resources.AddCanConnectorMenuItem, Properties.Resources.AddCanConnectorMenuDescription, Properties.Resources.AddCanConnectorMenuToolTip, addCanConnectorGuiCommand_PrimaryEventHandler);
+            addLinConnectorGuiCommand = new GuiCommand(Properties.Resources.AddLinConnectorMenuItem, Properties.Resources.AddLinConnectorMenuDescription, Properties.Resources.AddLinConnectorMenuToolTip, addLinConnectorGuiCommand_PrimaryEventHandler);
+            addFlexRayConnectorGuiCommand = new GuiCommand(Properties.Resources.AddFlexRayConnectorMenuItem, Properties.Resources.AddFlexRayConnectorMenuDescription, Properties.Resources.AddFlexRayConnectorMenuToolTip, addFlexRayConnectorGuiCommand_PrimaryEventHandler);
 
             // Mapped components and IPduGroups are references, not owned children, so they get no
             // folder name, owner or create delegate.
-            mappedSwcsCollection = new ObjectReferenceTreeNodeCollection<MappedSoftwareComponentValueTreeNode, Entities.SoftwareSystems.SoftwareComponent.SoftwareComponentValue>();
+            mappedSwcsCollection = new MappedSoftwareComponentValueTreeNodeCollection<MappedSoftwareComponentValueTreeNode, Entities.SoftwareSystems.SoftwareComponent.SoftwareComponentValue>();
             mappedSwcsCollection.LazyLoading = true;
 
             ecuConfigurations = new EntityTreeNodeCollection<EcuConfigurations.EcuConfigurationTreeNode, EcuConfigurations.EcuConfiguration>(Properties.Resources.EcuConfigurationsFolderName, 0);
             ecuConfigurations.Owner = this;
             ecuConfigurations.LazyLoading = true;
             ecuConfigurations.CreateEntity = new EntityTreeNodeCollection<EcuConfigurations.EcuConfigurationTreeNode, EcuConfigurations.EcuConfiguration>.CreateEntityDelegate(AddEcuConfiguration);
+            addEcuConfigurationGuiCommand = new GuiCommand(Properties.Resources.AddEcuConfigurationMenuItem, Properties.Resources.AddEcuConfigurationMenuDescription, Properties.Resources.AddEcuConfigurationMenuToolTip, addEcuConfigurationGuiCommand_PrimaryEventHandler);
 
             ipduGroupsCollection = new ObjectReferenceTreeNodeCollection<Communication.IPduGroupValueRefTreeNode, Communication.IPduGroupValue>();
             ipduGroupsCollection.LazyLoading = true;
@@ -120,6 +130,52 @@ namespace torneTec.SystemDesk.Entities.Topology
             {
                 return base.Entity;
             }
+            set
+            {
+                // As in the sibling nodes: the same entity again changes nothing, the collections
+                // are unbound from the old entity, and the folders are appended before the
+                // collections are bound to them.
+                if (base.Entity != value)
+                {
+                    if (base.Entity != null)
+                    {
+                        controllers.SourceCollection = null;
+                        connectors.SourceCollection = null;
+                        mappedSwcsCollection.SourceCollection = null;
+                        ecuConfigurations.SourceCollection = null;
+                        ipduGroupsCollection.SourceCollection = null;
+                    }
+
+                    base.Entity = value;
+                    if (value != null)
+                    {
+                        controllersNode = AppendFolder(Properties.Resources.ControllersFolderName);
+                        controllers.CollectionParentTreeNode = controllersNode;
+                        controllers.SourceCollection = value.CommunicationControllers;
+
+                        connectorsNode = AppendFolder(Properties.Resources.ConnectorsFolderName);
+                        connectors.CollectionParentTreeNode = connectorsNode;
+                        connectors.SourceCollection = value.Connectors;
+
+                        mappedSwcs = AppendFolder(Properties.Resources.MappedSoftwareComponentsFolderName);
+                        mappedSwcsCollection.CollectionParentTreeNode = mappedSwcs;
+                        mappedSwcsCollection.SourceCollection = value.MappedSoftwareComponents;
+
+                        ecuConfigNode = AppendFolder(Properties.Resources.EcuConfigurationsFolderName);
+                        ecuConfigurations.CollectionParentTreeNode = ecuConfigNode;
+                        ecuConfigurations.SourceCollection = value.EcuConfigurations;
+
+                        ipduGroups = AppendFolder(Properties.Resources.IPduGroupsFolderName);
+                        ipduGroupsCollection.CollectionParentTreeNode = ipduGroups;
+                        ipduGroupsCollection.SourceCollection = value.IPduGroups;
+                    }
+                }
+            }
+        }
+
+        private IntermediateTreeNode AppendFolder(string folderName)
+        {
+            return TreeList.AppendNode(new object[] { folderName }, this, (id, owner) => new IntermediateTreeNode(id, owner));
         }
 
         /// <summary>

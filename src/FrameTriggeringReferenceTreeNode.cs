@@ -4,12 +4,9 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Columns;
 using torneTec.SystemDesk.Components;
-using torneTec.SystemDesk.Entities.Topology.TreeNodes.Properties;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using torneTec.SystemDesk.Entities.EntityFoundation.Collections;
 using torneTec.SystemDesk.Entities.Communication;
-using torneTec.SystemDesk.Entities.Topology.Connections;
-using torneTec.SystemDesk.Entities.Communication.Navigation;
 using torneTec.SystemDesk.Entities.SoftwareSystems;
 using torneTec.SystemDesk.Entities.SoftwareSystems.SoftwareComponent;
 

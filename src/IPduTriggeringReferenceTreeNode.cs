@@ -4,8 +4,6 @@ using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Columns;
 using torneTec.SystemDesk.Components;
-using torneTec.SystemDesk.Entities.Topology.TreeNodes.Properties;
-using torneTec.SystemDesk.Entities.Communication.Navigation;
 
 namespace torneTec.SystemDesk.Entities.Topology
 {

@@ -3,9 +3,6 @@ using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Columns;
 using torneTec.SystemDesk.Components;
-using torneTec.SystemDesk.Entities.Topology.TreeNodes.Properties;
-using torneTec.SystemDesk.Entities.Communication.Navigation;
-using torneTec.SystemDesk.Entities.Topology.Connections;
 using torneTec.SystemDesk.Entities.SoftwareSystems.SoftwareComponent;
 
 namespace torneTec.SystemDesk.Entities.Topology

@@ -4,10 +4,8 @@ using DevExpress.XtraTreeList.Nodes;
 using torneTec.SystemDesk.Components;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using torneTec.SystemDesk.Entities.EntityFoundation.Collections;
-using torneTec.SystemDesk.Entities.SoftwareSystems.CallSequences;
 using torneTec.SystemDesk.Entities.SoftwareSystems.SoftwareComponent;
 using torneTec.SystemDesk.Entities.SoftwareSystems;
-using torneTec.SystemDesk.Entities.Topology.TreeNodes.Properties;
 namespace torneTec.SystemDesk.Entities.Topology
 {
     #region Class MappedSoftwareComponentValueTreeNode

@@ -4,7 +4,6 @@ using torneTec.SystemDesk.Core;
 using torneTec.SystemDesk.Entities.EntityFoundation.Collections;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using torneTec.SystemDesk.Entities.SoftwareSystems;
-using torneTec.SystemDesk.Entities.SoftwareSystems.CallSequences;
 using torneTec.SystemDesk.Entities.SoftwareSystems.SoftwareComponent;
 
 namespace torneTec.SystemDesk.Entities.Topology
@@ -18,7 +17,7 @@ namespace torneTec.SystemDesk.Entities.Topology
     /// <typeparam name="EntityType">The entity type.</typeparam>
     public class MappedSoftwareComponentValueTreeNodeCollection<TreeNodeType, EntityType>
         : ObjectReferenceTreeNodeCollection<TreeNodeType, EntityType>
-        where TreeNodeType : ObjectReferenceTreeNode<EntityType>, new()
+        where TreeNodeType : ObjectReferenceTreeNode<EntityType>
         where EntityType : SoftwareComponentValue
     {
         #region Fields

@@ -246,6 +246,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                      // The frame list gets its Owner here, not in the constructor as the PDU and
                      // signal lists do, so it only has an owner when its folder exists.
                      this.frameTriggerings.Owner = this;
+                     this.frameTriggerings.CollectionParentTreeNode = this.frameTriggeringsNode;
                      this.frameTriggerings.SourceCollection = value.FrameTriggerings;
                      // The frame folder is moved to index 0, so it comes before the PDU and signal
                      // folders, which were added after it.
@@ -258,6 +259,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                                                   this,
                                                   new System.Func<int, DevExpress.XtraTreeList.Nodes.TreeListNodes, IntermediateTreeNode>((int treelistId, DevExpress.XtraTreeList.Nodes.TreeListNodes treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
 
+                  this.iPduTriggerings.CollectionParentTreeNode = this.pduTriggeringsNode;
                   this.iPduTriggerings.SourceCollection = value.IPduTriggerings;
 
                   // Inertion signalTriggerings.
@@ -266,6 +268,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                                                      this,
                                                      new System.Func<int, DevExpress.XtraTreeList.Nodes.TreeListNodes, IntermediateTreeNode>((int treelistId, DevExpress.XtraTreeList.Nodes.TreeListNodes treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
                 
+                  this.iSignalTriggerings.CollectionParentTreeNode = this.signalTriggeringsNode;
                   this.iSignalTriggerings.SourceCollection = value.ISignalTriggerings;
                }
             }

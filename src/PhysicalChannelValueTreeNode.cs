@@ -49,15 +49,19 @@ namespace torneTec.SystemDesk.Entities.Topology
       frameTriggerings = new EntityTreeNodeCollection<FrameTriggeringValueTreeNode, FrameTriggeringValue>(Resources.FrameTriggeringsFolderName);
       frameTriggerings.LazyLoading = true;
       frameTriggerings.CreateEntity = new EntityTreeNodeCollection<FrameTriggeringValueTreeNode, FrameTriggeringValue>.CreateEntityDelegate(AddFrameTriggering);
+      addFrameTriggeringGuiCommand = new GuiCommand(Resources.AddFrameTriggeringMenuItem, Resources.AddFrameTriggeringMenuDescription, Resources.AddFrameTriggeringMenuToolTip, (sender, e) => frameTriggerings.AddNewEntity());
       pduTriggerings = new EntityTreeNodeCollection<IPduTriggeringValueTreeNode, IPduTriggeringValue>(Resources.IPduTriggeringsFolderName);
       pduTriggerings.LazyLoading = true;
       pduTriggerings.CreateEntity = new EntityTreeNodeCollection<IPduTriggeringValueTreeNode, IPduTriggeringValue>.CreateEntityDelegate(AddPduTriggering);
+      addPduTriggeringGuiCommand = new GuiCommand(Resources.AddPduTriggeringMenuItem, Resources.AddPduTriggeringMenuDescription, Resources.AddPduTriggeringMenuToolTip, (sender, e) => pduTriggerings.AddNewEntity());
       signalTriggerings = new EntityTreeNodeCollection<ISignalTriggeringValueTreeNode, ISignalTriggeringValue>(Resources.ISignalTriggeringsFolderName);
       signalTriggerings.LazyLoading = true;
       signalTriggerings.CreateEntity = new EntityTreeNodeCollection<ISignalTriggeringValueTreeNode, ISignalTriggeringValue>.CreateEntityDelegate(AddSignalTriggering);
+      addSignalTriggeringGuiCommand = new GuiCommand(Resources.AddSignalTriggeringMenuItem, Resources.AddSignalTriggeringMenuDescription, Resources.AddSignalTriggeringMenuToolTip, (sender, e) => signalTriggerings.AddNewEntity());
       linScheduleTables = new EntityTreeNodeCollection<LinScheduleTableValueTreeNode, LinScheduleTableValue>(Resources.ScheduleTablesFolderName);
       linScheduleTables.LazyLoading = true;
       linScheduleTables.CreateEntity = new EntityTreeNodeCollection<LinScheduleTableValueTreeNode, LinScheduleTableValue>.CreateEntityDelegate(AddLinScheduleTable);
+      addLinScheduleTableGuiCommand = new GuiCommand(Resources.AddLinScheduleTableMenuItem, Resources.AddLinScheduleTableMenuDescription, Resources.AddLinScheduleTableMenuToolTip, (sender, e) => linScheduleTables.AddNewEntity());
 
       AttachToPasteEventHandler(new EventHandler(CutCopyPaste));
     }

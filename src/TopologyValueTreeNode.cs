@@ -12,14 +12,10 @@ using torneTec.SystemDesk.Components;
 
 using torneTec.SystemDesk.Entities.Topology;
 using torneTec.SystemDesk.Entities.Systems;
-using torneTec.SystemDesk.Entities.Inbox;
 using torneTec.SystemDesk.Entities.Projects;
-using torneTec.SystemDesk.Entities.Validation;
 
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using torneTec.SystemDesk.Entities.EntityFoundation.Collections;
-using torneTec.SystemDesk.Entities.EntityFoundation.TreeNodes;
-using torneTec.SystemDesk.Entities.EntityFoundation.Presentation;
 using torneTec.SystemDesk.Entities.Projects.Clipboard;
 
 namespace torneTec.SystemDesk.Entities.Topology
@@ -45,11 +41,16 @@ namespace torneTec.SystemDesk.Entities.Topology
             // The folder calls AddCluster, which creates a plain CommunicationClusterValue; the
             // typed CAN, LIN and FlexRay variants come only from the context menu commands.
             clusters.CreateEntity = AddCluster;
+            addClusterGuiCommand = new GuiCommand(Properties.Resources.AddClusterMenuItem, Properties.Resources.AddClusterMenuDescription, Properties.Resources.AddClusterMenuToolTip, (sender, e) => clusters.AddNewEntity());
+            addCanClusterGuiCommand = new GuiCommand(Properties.Resources.AddCanClusterMenuItem, Properties.Resources.AddCanClusterMenuDescription, Properties.Resources.AddCanClusterMenuToolTip, AddCanCluster);
+            addLinClusterGuiCommand = new GuiCommand(Properties.Resources.AddLinClusterMenuItem, Properties.Resources.AddLinClusterMenuDescription, Properties.Resources.AddLinClusterMenuToolTip, AddLinCluster);
+            addFlexRayClusterGuiCommand = new GuiCommand(Properties.Resources.AddFlexRayClusterMenuItem, Properties.Resources.AddFlexRayClusterMenuDescription, Properties.Resources.AddFlexRayClusterMenuToolTip, AddFlexRayCluster);
 
             ecus = new EntityTreeNodeCollection<EcuInstanceValueTreeNode, EcuInstanceValue>(Properties.Resources.EcusFolderName, 0);
             ecus.Owner = this;
             ecus.LazyLoading = true;
             ecus.CreateEntity = AddEcu;
+            addEcuGuiCommand = new GuiCommand(Properties.Resources.AddEcuMenuItem, Properties.Resources.AddEcuMenuDescription, Properties.Resources.AddEcuMenuToolTip, (sender, e) => ecus.AddNewEntity());
 
             // Deleting this node clears the topology link on the nearest owning SystemValue, so
             // the system is not left referencing a removed topology. With no owning system nothing
@@ -87,9 +88,9 @@ namespace torneTec.SystemDesk.Entities.Topology
         /// <param name="treeNodeToMove">The tree node to move.</param>
         public override void MoveUp(EntityTreeNodeBase treeNodeToMove)
         {
-            // Index 0 is already the top, so it and nodes that are not direct children are
-            // ignored. The move is applied to the entity collection, and the tree follows it.
-            if (treeNodeToMove == null || (Nodes.IndexOf(treeNodeToMove) < 1))
+            // Index 0 is already the top of its folder, so it is ignored. The move is applied to
+            // the entity collection, and the tree follows it.
+            if (treeNodeToMove == null || (treeNodeToMove.Parent.Nodes.IndexOf(treeNodeToMove) < 1))
             {
                 return;
             }
@@ -112,9 +113,8 @@ namespace torneTec.SystemDesk.Entities.Topology
         /// <param name="treeNodeToMove">The tree node to move.</param>
         public override void MoveDown(EntityTreeNodeBase treeNodeToMove)
         {
-            // Only nodes that are not direct children are rejected here; a bottom-most node is
-            // passed on to the collection.
-            if (treeNodeToMove == null || (Nodes.IndexOf(treeNodeToMove) < 0))
+            // A bottom-most node is passed on to the collection, which leaves it in place.
+            if (treeNodeToMove == null || (treeNodeToMove.Parent.Nodes.IndexOf(treeNodeToMove) < 0))
             {
                 return;
             }
@@ -686,6 +686,11 @@ namespace torneTec.SystemDesk.Entities.Topology
             {
                 if (entity is EcuInstanceValue)
                 {
+                    // As on the ECU folder, a refused license stops the paste.
+                    if (!Entity.CheckLicenseAddEcu())
+                    {
+                        return false;
+                    }
                     CopyEcuInstanceValue((EcuInstanceValue)entity);
                 }
                 else if (entity is CommunicationClusterValue)
@@ -697,7 +702,7 @@ namespace torneTec.SystemDesk.Entities.Topology
             {
                 return;
             }
-            else if (IsTypeInClipboard<EcuInstanceValue>())
+            else if (IsTypeInClipboard<EcuInstanceValue>() && Entity.CheckLicenseAddEcu())
             {
                 CopyEcuInstanceValue(GetDataFromClipboard<EcuInstanceValue>());
             }

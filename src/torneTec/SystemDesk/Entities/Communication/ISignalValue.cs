@@ -1,0 +1,11 @@
+using torneTec.SystemDesk.Entities.EntityFoundation.Core;
+
+namespace torneTec.SystemDesk.Entities.Communication
+{
+    /// <summary>
+    /// An I-signal of the system's network communication.
+    /// </summary>
+    public class ISignalValue : BaseElement
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace torneTec.SystemDesk.Entities.SoftwareSystems.SoftwareComponent
+{
+    /// <summary>
+    /// An adapter software component.
+    /// </summary>
+    public class AdapterSoftwareComponentValue : SoftwareComponentValue
+    {
+    }
+}

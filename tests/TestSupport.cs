@@ -130,3 +130,32 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
         }
     }
 }
+
+namespace torneTec.SystemDesk.Entities.Topology.Tests
+{
+    using torneTec.SystemDesk.Entities.Systems;
+
+    /// <summary>
+    /// A small system: a topology with a CAN cluster and its channel, and two ECU instances.
+    /// </summary>
+    internal class Model
+    {
+        public Model()
+        {
+            System = new SystemValue();
+            Topology = new TopologyValue();
+            System.HardwareTopology = Topology;
+            Cluster = Topology.AddNewCluster<CanClusterValue>();
+            Channel = Cluster.AddNewPhysicalChannel();
+            Ecu1 = Topology.AddNewEcu();
+            Ecu2 = Topology.AddNewEcu();
+        }
+
+        public SystemValue System { get; }
+        public TopologyValue Topology { get; }
+        public CanClusterValue Cluster { get; }
+        public PhysicalChannelValue Channel { get; }
+        public EcuInstanceValue Ecu1 { get; }
+        public EcuInstanceValue Ecu2 { get; }
+    }
+}

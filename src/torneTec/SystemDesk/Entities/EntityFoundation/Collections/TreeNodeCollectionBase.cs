@@ -175,11 +175,12 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
         }
 
         /// <summary>
-        /// Follows the changes of a source list.
+        /// Follows the changes of a source list: all but a property change of an item (an
+        /// ItemChanged without a property is an item replaced in the list).
         /// </summary>
         protected void SourceCollection_ListChanged(object sender, ListChangedEventArgs e)
         {
-            if (e.ListChangedType != ListChangedType.ItemChanged)
+            if (e.ListChangedType != ListChangedType.ItemChanged || e.PropertyDescriptor == null)
             {
                 OnSourceChanged();
             }

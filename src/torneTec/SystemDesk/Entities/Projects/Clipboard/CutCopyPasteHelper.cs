@@ -10,7 +10,8 @@ namespace torneTec.SystemDesk.Entities.Projects.Clipboard
     {
         /// <summary>
         /// Hands a deep copy of the element to the paste method. When the element was cut and the
-        /// paste succeeds, the original is deleted: cut and paste moves it.
+        /// paste succeeds, the original is deleted: cut and paste moves it. Once every cut element
+        /// is pasted, the clipboard is emptied, as there is nothing left to paste.
         /// </summary>
         public static ElementCheckResult CopyAndPaste(BaseElement element, BaseElement target, Func<BaseElement, ElementCheckResult> paste)
         {
@@ -23,6 +24,10 @@ namespace torneTec.SystemDesk.Entities.Projects.Clipboard
             {
                 ProjectClipboard.Remove(element);
                 element.Delete();
+                if (ProjectClipboard.ClipboardData.Count == 0)
+                {
+                    System.Windows.Forms.Clipboard.Clear();
+                }
             }
             return result;
         }

@@ -85,16 +85,27 @@ namespace torneTec.SystemDesk.Entities.Topology
         /// </summary>
         public ElementCheckResult MovePhysicalChannelTo(PhysicalChannelValue channel, EntityList<PhysicalChannelValue> target, int index)
         {
-            return ElementCheckResultHelper.MoveTo(this, physicalChannels, channel, target, index, GetMoveMisfit);
+            // A moved channel stays in the topology (see GetMoveMisfit), so the connectors keep
+            // their link to it: its removal from this cluster's list does not reconcile them.
+            movingChannel = channel;
+            try
+            {
+                return ElementCheckResultHelper.MoveTo(this, physicalChannels, channel, target, index, GetMoveMisfit);
+            }
+            finally
+            {
+                movingChannel = null;
+            }
         }
 
         /// <summary>
         /// A channel that leaves the cluster leaves the topology: connectors drop their link to it.
+        /// A channel moved to another cluster of the topology keeps its links.
         /// </summary>
         internal override void OnListItemRemoved(IList list, BaseElement item)
         {
             TopologyValue topology = GetFirstOwnerOfType<TopologyValue>();
-            if (topology != null)
+            if (topology != null && item != movingChannel)
             {
                 topology.ReconcileLinks();
             }
@@ -120,5 +131,6 @@ namespace torneTec.SystemDesk.Entities.Topology
         }
 
         private readonly EntityList<PhysicalChannelValue> physicalChannels;
+        private PhysicalChannelValue movingChannel;
     }
 }

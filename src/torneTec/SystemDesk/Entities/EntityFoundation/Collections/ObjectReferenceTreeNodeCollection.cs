@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 
@@ -25,16 +26,9 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
             get { return sourceCollection; }
             set
             {
-                if (sourceCollection != null)
-                {
-                    sourceCollection.ListChanged -= SourceCollection_ListChanged;
-                }
+                IBindingList oldSource = sourceCollection;
                 sourceCollection = value;
-                if (sourceCollection != null)
-                {
-                    sourceCollection.ListChanged += SourceCollection_ListChanged;
-                }
-                OnSourceChanged();
+                ChangeSource(oldSource, value);
             }
         }
 

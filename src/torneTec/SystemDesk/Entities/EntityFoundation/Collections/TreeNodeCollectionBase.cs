@@ -175,10 +175,26 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
         }
 
         /// <summary>
+        /// Follows the new source list instead of the old one, and synchronizes with it.
+        /// </summary>
+        protected void ChangeSource(IBindingList oldSource, IBindingList newSource)
+        {
+            if (oldSource != null)
+            {
+                oldSource.ListChanged -= SourceCollection_ListChanged;
+            }
+            if (newSource != null)
+            {
+                newSource.ListChanged += SourceCollection_ListChanged;
+            }
+            OnSourceChanged();
+        }
+
+        /// <summary>
         /// Follows the changes of a source list: all but a property change of an item (an
         /// ItemChanged without a property is an item replaced in the list).
         /// </summary>
-        protected void SourceCollection_ListChanged(object sender, ListChangedEventArgs e)
+        private void SourceCollection_ListChanged(object sender, ListChangedEventArgs e)
         {
             if (e.ListChangedType != ListChangedType.ItemChanged || e.PropertyDescriptor == null)
             {

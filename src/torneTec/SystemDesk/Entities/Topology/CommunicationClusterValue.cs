@@ -85,27 +85,18 @@ namespace torneTec.SystemDesk.Entities.Topology
         /// </summary>
         public ElementCheckResult MovePhysicalChannelTo(PhysicalChannelValue channel, EntityList<PhysicalChannelValue> target, int index)
         {
-            // A moved channel stays in the topology (see GetMoveMisfit), so the connectors keep
-            // their link to it: its removal from this cluster's list does not reconcile them.
-            movingChannel = channel;
-            try
-            {
-                return ElementCheckResultHelper.MoveTo(this, physicalChannels, channel, target, index, GetMoveMisfit);
-            }
-            finally
-            {
-                movingChannel = null;
-            }
+            return ElementCheckResultHelper.MoveTo(this, physicalChannels, channel, target, index, GetMoveMisfit);
         }
 
         /// <summary>
         /// A channel that leaves the cluster leaves the topology: connectors drop their link to it.
-        /// A channel moved to another cluster of the topology keeps its links.
+        /// A channel moved to another cluster of the topology keeps its links, as the links are
+        /// reconciled once the move is complete.
         /// </summary>
         internal override void OnListItemRemoved(IList list, BaseElement item)
         {
             TopologyValue topology = GetFirstOwnerOfType<TopologyValue>();
-            if (topology != null && item != movingChannel)
+            if (topology != null)
             {
                 topology.ReconcileLinks();
             }
@@ -131,6 +122,5 @@ namespace torneTec.SystemDesk.Entities.Topology
         }
 
         private readonly EntityList<PhysicalChannelValue> physicalChannels;
-        private PhysicalChannelValue movingChannel;
     }
 }

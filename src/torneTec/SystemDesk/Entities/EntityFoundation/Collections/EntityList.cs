@@ -129,6 +129,32 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
             }
         }
 
+        /// <summary>
+        /// Moves the item into the target list at the index. The owners hear of the removal and
+        /// of the insertion once the move is complete, so they see the item where it ends up.
+        /// </summary>
+        internal void MoveItemTo(T item, EntityList<T> target, int index)
+        {
+            deferNotifications = target.deferNotifications = true;
+            try
+            {
+                Remove(item);
+                target.Insert(index, item);
+            }
+            finally
+            {
+                deferNotifications = target.deferNotifications = false;
+            }
+            if (owner != null)
+            {
+                owner.OnListItemRemoved(this, item);
+            }
+            if (target.owner != null)
+            {
+                target.owner.OnListItemInserted(target, item);
+            }
+        }
+
         private void Adopt(T item)
         {
             if (item == null)
@@ -148,7 +174,7 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
 
         private void Inserted(T item)
         {
-            if (owner != null && !addingCopies)
+            if (owner != null && !addingCopies && !deferNotifications)
             {
                 owner.OnListItemInserted(this, item);
             }
@@ -159,7 +185,10 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
             if (owner != null && item.Owner == owner)
             {
                 item.Owner = null;
-                owner.OnListItemRemoved(this, item);
+                if (!deferNotifications)
+                {
+                    owner.OnListItemRemoved(this, item);
+                }
             }
         }
 
@@ -211,6 +240,7 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
 
         private readonly BaseElement owner;
         private bool addingCopies;
+        private bool deferNotifications;
 
         #endregion
     }

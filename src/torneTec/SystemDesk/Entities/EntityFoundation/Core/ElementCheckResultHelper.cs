@@ -212,9 +212,8 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Core
                 }
                 else
                 {
-                    source.Remove(item);
                     item.Name = CreateUniqueName(target, item, item.Name);
-                    target.Insert(index, item);
+                    source.MoveItemTo(item, target, index);
                 }
             }
             return result;

@@ -631,7 +631,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                         // IDE setup below is skipped. Choosing OK with nothing selected still
                         // creates an empty configuration.
                         ecuConfig = Entity.AddNewEcuConfiguration();
-                        if (dlg.SelectedConfiguration != null)
+                        if (ecuConfig != null && dlg.SelectedConfiguration != null)
                         {
                             bswManager.CreateDefaultConfigurations(ecuConfig, dlg.SelectedConfiguration);
                         }

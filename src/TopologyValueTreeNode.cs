@@ -686,12 +686,11 @@ namespace torneTec.SystemDesk.Entities.Topology
             {
                 if (entity is EcuInstanceValue)
                 {
-                    // As on the ECU folder, a refused license stops the paste.
-                    if (!Entity.CheckLicenseAddEcu())
+                    // Each ECU asks for the license and is skipped when it is refused.
+                    if (Entity.CheckLicenseAddEcu())
                     {
-                        return false;
+                        CopyEcuInstanceValue((EcuInstanceValue)entity);
                     }
-                    CopyEcuInstanceValue((EcuInstanceValue)entity);
                 }
                 else if (entity is CommunicationClusterValue)
                 {

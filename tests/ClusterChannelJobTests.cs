@@ -88,6 +88,11 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             first.Paste();
             Assert.Empty(second.PhysicalChannels);
             Assert.Equal(3, model.Cluster.PhysicalChannels.Count);
+            // A cut channel pasted back keeps its name.
+            string name = model.Cluster.PhysicalChannels[0].Name;
+            Child(Child(first, "Channels"), name).Cut();
+            first.Paste();
+            Assert.Equal(name, model.Cluster.PhysicalChannels.Last().Name);
 
             Child(Child(clusters, lin.Name), "Channels").Nodes.Cast<EntityTreeNodeBase>().Single().Copy();
             Assert.False(first.CanPaste);

@@ -91,6 +91,13 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             EntityTreeNodeBase.CopyMultiSelection(new[] { Child(Child(required, "I-PDU ports"), pdu.Name), Child(Child(required, "I-Signal Ports"), signal.Name) });
             node.Paste();
             Assert.Equal(new[] { 0, 1, 1, 1, 0, 0 }, Counts(connector));
+            // On a port folder the port lands by its direction too; a cut one pasted back keeps its name.
+            IPduPortValue own = connector.IncomingIPduPorts.Single();
+            string name = own.Name;
+            Child(Child(Child(node, "Required Ports"), "I-PDU ports"), name).Cut();
+            Child(Child(node, "Provided Ports"), "I-Frame ports").Paste();
+            Assert.True(own.IsDeleted);
+            Assert.Equal(name, connector.IncomingIPduPorts.Single().Name);
 
             Assert.Equal(DragDropEffects.Move, Drop(node, signal));
             Assert.Equal(DragDropEffects.None, Drop(node, signal));

@@ -51,6 +51,10 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             Assert.Equal(new[] { "Outer", "Atomic" }, Texts(Child(node, Mapped)));
             Assert.Equal(new[] { config }, Texts(Child(node, Configs)));
             Assert.Equal(new[] { "Group" }, Texts(Child(node, Groups)));
+
+            // Unmapping the owner shows the inner composition, which is still mapped.
+            Click(Child(Child(node, Mapped), "Outer"), "DeleteMenuItem");
+            Assert.Equal(new[] { "Inner", "Atomic" }, Texts(Child(node, Mapped)));
         }
 
         [Fact]
@@ -92,11 +96,15 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             navigator.Services.AddService(typeof(IBswPluginManager), new Host.BswPluginManager(
                 new Host.DefaultConfiguration("Gateway", "A gateway"), new Host.DefaultConfiguration("Body", "A body controller")));
             Assert.Equal(new[] { "New ECU Configuration" }, Answer(DialogResult.Cancel, () => Click(Child(node, Configs), AddConfig)));
-            Answer(DialogResult.OK, () => Click(node, AddConfig), form =>
+            System.Action<Form> predefined = form =>
                 {
                     All(form).OfType<RadioButton>().Single(r => r.Name == "radioButtonPredefinedConfig").Checked = true;
                     All(form).OfType<ComboBox>().Single().SelectedIndex = 1;
-                });
+                };
+            Answer(DialogResult.OK, () => Click(node, AddConfig), predefined);
+            m.Ecu2.ReadOnly = true;
+            Answer(DialogResult.OK, () => Click(Ecu(navigator, m.Ecu2), AddConfig), predefined);
+            Assert.Empty(m.Ecu2.EcuConfigurations);
 
             Assert.Equal(new[] { null, "Body" }, m.Ecu1.EcuConfigurations.Select(c => c.DefaultConfigurationName));
             Assert.All(m.Ecu1.EcuConfigurations, c => Assert.Equal(Path.Combine("work", c.Name), c.IdeProjectConfigData.WorkingDirectory));

@@ -83,21 +83,30 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             node.Paste();
             Assert.Equal(6, model.Topology.Clusters.Count);
             Assert.Equal(Texts(clusters), model.Topology.Clusters.Select(c => c.Name));
+            // A cut cluster pasted back keeps its name.
+            string name = model.Topology.Clusters[0].Name;
+            Child(clusters, name).Cut();
+            clusters.Paste();
+            Assert.Equal(name, model.Topology.Clusters.Last().Name);
 
-            // ECUs are pasted only with a licence, which is refused here.
+            // ECUs are pasted only with a licence, which is refused here; the clusters beside
+            // them still are.
             Child(ecus, model.Ecu1.Name).Copy();
             node.Paste();
             EntityTreeNodeBase.CutMultiSelection(ecus.Nodes.Cast<EntityTreeNodeBase>());
             ecus.Paste();
-            Assert.Equal(2, MessageForwarder.Messages.OfType<LicenseNotAvailableErrorMessage>().Count());
+            EntityTreeNodeBase.CopyMultiSelection(new[] { Child(ecus, model.Ecu1.Name), Child(clusters, name) });
+            node.Paste();
+            Assert.Equal(3, MessageForwarder.Messages.OfType<LicenseNotAvailableErrorMessage>().Count());
             Assert.Equal(new[] { model.Ecu1, model.Ecu2 }, model.Topology.Ecus);
             Assert.False(model.Ecu1.IsDeleted);
+            Assert.Equal(7, model.Topology.Clusters.Count);
 
             // A single cluster of another topology is not pasted into the Clusters folder.
             TopologyValueTreeNode foreign = nav.Root<TopologyValueTreeNode, TopologyValue>(other.Topology);
             Child(Child(foreign, "Clusters"), other.Cluster.Name).Copy();
             clusters.Paste();
-            Assert.Equal(6, model.Topology.Clusters.Count);
+            Assert.Equal(7, model.Topology.Clusters.Count);
         }
 
         [Fact]

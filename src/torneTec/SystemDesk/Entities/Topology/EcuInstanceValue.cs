@@ -242,7 +242,7 @@ namespace torneTec.SystemDesk.Entities.Topology
         }
 
         /// <summary>
-        /// Unmaps the component from this ECU instance: removes its reference and clears its Ecu,
+        /// Unmaps the component from this ECU instance: clears its Ecu and removes its reference,
         /// when <see cref="CheckRemoveMappedSoftwareComponentValue"/> allows it. The component
         /// itself stays.
         /// </summary>
@@ -250,13 +250,15 @@ namespace torneTec.SystemDesk.Entities.Topology
         {
             if (CheckRemoveMappedSoftwareComponentValue(component))
             {
-                foreach (ObjectReference reference in mappedSoftwareComponents.Where(r => r.Target == component).ToList())
-                {
-                    mappedSoftwareComponents.Remove(reference);
-                }
+                // The Ecu is cleared first: removing the reference re-filters the mapped
+                // components, and an inner composition on this ECU must show then.
                 if (component.Ecu == this)
                 {
                     component.Ecu = null;
+                }
+                foreach (ObjectReference reference in mappedSoftwareComponents.Where(r => r.Target == component).ToList())
+                {
+                    mappedSoftwareComponents.Remove(reference);
                 }
             }
         }

@@ -5,8 +5,9 @@ using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
 {
     /// <summary>
-    /// The folder node of a collection. Unlike a plain folder it decides itself whether it can
-    /// paste, and raises its own paste handlers.
+    /// The folder node of a collection. Given a CanPasteEntity, it decides itself whether it can
+    /// paste and raises its own paste handlers; else it hands paste to its entity node, as a plain
+    /// folder does.
     /// </summary>
     public class CollectionParentTreeNode<TN, TE> : IntermediateTreeNode
         where TN : EntityTreeNode<TE>
@@ -28,12 +29,16 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
 
         protected override bool CanPasteInternal
         {
-            get { return canPasteEntity != null && canPasteEntity(); }
+            get { return canPasteEntity == null ? base.CanPasteInternal : canPasteEntity(); }
         }
 
         public override void Paste()
         {
-            if (CanPaste)
+            if (canPasteEntity == null)
+            {
+                base.Paste();
+            }
+            else if (CanPaste)
             {
                 RaisePaste();
             }

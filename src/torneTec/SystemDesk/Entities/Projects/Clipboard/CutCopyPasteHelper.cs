@@ -10,8 +10,8 @@ namespace torneTec.SystemDesk.Entities.Projects.Clipboard
     {
         /// <summary>
         /// Hands a deep copy of the element to the paste method. When the element was cut and the
-        /// paste succeeds, the original is deleted: cut and paste moves it. Once every cut element
-        /// is pasted, the clipboard is emptied, as there is nothing left to paste.
+        /// paste succeeds, the original is deleted: cut and paste moves it, name included. Once
+        /// every cut element is pasted, the clipboard is emptied, as there is nothing left to paste.
         /// </summary>
         public static ElementCheckResult CopyAndPaste(BaseElement element, BaseElement target, Func<BaseElement, ElementCheckResult> paste)
         {
@@ -19,8 +19,18 @@ namespace torneTec.SystemDesk.Entities.Projects.Clipboard
             {
                 return ElementCheckResult.Empty;
             }
-            ElementCheckResult result = paste(element.Copy());
-            if (result && ProjectClipboard.IsCut(element))
+            BaseElement copy = element.Copy();
+            bool cut = ProjectClipboard.IsCut(element);
+            string name = element.Name;
+            if (cut)
+            {
+                // The original's name is set aside while the copy is added, so that a copy pasted
+                // back into the original's list keeps it.
+                element.Name = null;
+            }
+            ElementCheckResult result = paste(copy);
+            element.Name = name;
+            if (result && cut)
             {
                 ProjectClipboard.Remove(element);
                 element.Delete();

@@ -35,11 +35,6 @@ namespace torneTec.SystemDesk.Core
         /// </summary>
         public torneTec.Common.MessageHandler.DialogResultCode DefaultButton { get; set; }
 
-        public IList<string> Parameters
-        {
-            get { return parameters.AsReadOnly(); }
-        }
-
         public void AddParameter(string parameter)
         {
             parameters.Add(parameter);
@@ -59,11 +54,6 @@ namespace torneTec.SystemDesk.Core
                 }
                 return string.Format(CultureInfo.CurrentCulture, format, parameters.ToArray());
             }
-        }
-
-        public override string ToString()
-        {
-            return Text;
         }
 
         /// <summary>

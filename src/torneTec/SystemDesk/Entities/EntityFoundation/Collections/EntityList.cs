@@ -24,7 +24,6 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
         public EntityList(BaseElement owner)
         {
             this.owner = owner;
-            AllowNew = false;
         }
 
         #endregion
@@ -73,14 +72,6 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
         }
 
         /// <summary>
-        /// Not supported: elements are created by their owners.
-        /// </summary>
-        protected override object AddNewCore()
-        {
-            throw new NotSupportedException("Elements are created by their owners, not by the list.");
-        }
-
-        /// <summary>
         /// Inserts the item; an owned list makes its owner the item's Owner.
         /// </summary>
         protected override void InsertItem(int index, T item)
@@ -98,35 +89,6 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
             T item = this[index];
             base.RemoveItem(index);
             Released(item);
-        }
-
-        /// <summary>
-        /// Replaces the item at the index; an owned list releases the old and adopts the new item.
-        /// </summary>
-        protected override void SetItem(int index, T item)
-        {
-            T old = this[index];
-            if (ReferenceEquals(old, item))
-            {
-                return;
-            }
-            Adopt(item);
-            base.SetItem(index, item);
-            Released(old);
-            Inserted(item);
-        }
-
-        /// <summary>
-        /// Removes all items; an owned list clears their Owner.
-        /// </summary>
-        protected override void ClearItems()
-        {
-            List<T> items = Items.ToList();
-            base.ClearItems();
-            foreach (T item in items)
-            {
-                Released(item);
-            }
         }
 
         /// <summary>

@@ -191,12 +191,11 @@ namespace torneTec.SystemDesk.Entities.EntityFoundation.Collections
         }
 
         /// <summary>
-        /// Follows the changes of a source list: all but a property change of an item (an
-        /// ItemChanged without a property is an item replaced in the list).
+        /// Follows the changes of a source list: all but a property change of an item.
         /// </summary>
         private void SourceCollection_ListChanged(object sender, ListChangedEventArgs e)
         {
-            if (e.ListChangedType != ListChangedType.ItemChanged || e.PropertyDescriptor == null)
+            if (e.ListChangedType != ListChangedType.ItemChanged)
             {
                 OnSourceChanged();
             }

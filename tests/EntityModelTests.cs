@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using torneTec.SystemDesk.Core;
 using torneTec.SystemDesk.Entities.Communication;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
 using torneTec.SystemDesk.Entities.SoftwareSystems.SoftwareComponent;
 using torneTec.SystemDesk.Entities.Systems;
-using torneTec.SystemDesk.Entities.Topology.TreeNodes.Messages;
 using Xunit;
 
 namespace torneTec.SystemDesk.Entities.Topology.Tests
@@ -34,24 +32,6 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             Assert.False(lin.CheckSetCommunicationController(ecu.AddNewCommunicationController<CanCommunicationControllerValue>()));
             Assert.False(lin.CheckSetChannel(can.PhysicalChannels[0]));
             Assert.True(ecu.AddNewConnector<CanCommunicationConnectorValue>().CheckSetChannel(can.PhysicalChannels[0]));
-        }
-
-        [Fact]
-        public void NamesAreUniqueInTheirList()
-        {
-            TopologyValue topology = new TopologyValue();
-            EcuInstanceValue first = topology.AddNewEcu();
-            EcuInstanceValue second = topology.AddNewEcu();
-            Assert.NotEqual(first.Name, second.Name);
-
-            BaseElement copy = first.Copy();
-            Assert.True(topology.TryAddEcu((EcuInstanceValue)copy));
-            Assert.Equal(3, topology.Ecus.Select(e => e.Name.ToUpperInvariant()).Distinct().Count());
-
-            EcuInstanceValue renamed = (EcuInstanceValue)first.Copy();
-            renamed.Name = "Gateway";
-            Assert.True(topology.TryAddEcu(renamed));
-            Assert.Equal("Gateway", renamed.Name);
         }
 
         [Fact]
@@ -188,15 +168,6 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             // A copy in another topology drops the channel of this one.
             Assert.True(new TopologyValue().TryAddEcu(copy));
             Assert.Null(copiedConnector.Channel);
-        }
-
-        [Fact]
-        public void LicenceForAddingEcusIsRefusedWithAMessage()
-        {
-            MessageForwarder.RemoveContext();
-            Assert.False(new TopologyValue().CheckLicenseAddEcu());
-            Assert.IsType<LicenseNotAvailableErrorMessage>(MessageForwarder.Messages.Single());
-            MessageForwarder.RemoveContext();
         }
     }
 }

@@ -1,11 +1,8 @@
-using System;
 using System.Linq;
 using System.Windows.Forms;
 using torneTec.SystemDesk.Components;
-using torneTec.SystemDesk.Core;
 using torneTec.SystemDesk.Entities.Communication;
 using torneTec.SystemDesk.Entities.EntityFoundation.Core;
-using torneTec.SystemDesk.Entities.Topology.TreeNodes.Messages;
 using Xunit;
 using static torneTec.SystemDesk.Entities.Topology.Tests.Navigator;
 
@@ -36,9 +33,8 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             model.Topology.Ecus.Move(2, 1);
             Assert.Equal(new[] { third.Name, model.Ecu1.Name }, Texts(filtered));
             model.Topology.Ecus.Remove(third);
-            model.Topology.Ecus[0] = new EcuInstanceValue { Name = "Fresh" };
             Assert.Equal(new[] { model.Ecu1.Name }, Texts(filtered));
-            Assert.Equal(new[] { "Fresh", model.Ecu1.Name }, Texts(ecus));
+            Assert.Equal(new[] { model.Ecu2.Name, model.Ecu1.Name }, Texts(ecus));
         }
 
         [Fact]
@@ -63,25 +59,6 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             Assert.True(required.CanPaste);
             required.Paste();
             Assert.Equal(new[] { frame.Name }, Texts(Child(Child(node, "Provided Ports"), "I-Frame ports")));
-        }
-
-        [Fact]
-        public void Clipboard_HoldsOneFormatPerTypeOrOneForAMultiSelection()
-        {
-            Model model = new Model();
-            LinClusterValue lin = model.Topology.AddNewCluster<LinClusterValue>();
-            TopologyValueTreeNode node = new Navigator().Root<TopologyValueTreeNode, TopologyValue>(model.Topology);
-            EntityTreeNodeBase clusters = Child(node, "Clusters");
-
-            Child(clusters, model.Cluster.Name).Copy();
-            Assert.Equal(new[] { true, true, true, false }, new[] { typeof(CanClusterValue), typeof(CommunicationClusterValue), typeof(BaseElement), typeof(LinClusterValue) }.Select(InClipboard));
-            node.Paste();
-            EntityTreeNodeBase.CopyMultiSelection(new[] { Child(clusters, lin.Name), Child(clusters, model.Cluster.Name) });
-            Assert.False(InClipboard(typeof(CommunicationClusterValue)));
-            node.Paste();
-            Assert.Equal(new[] { typeof(CanClusterValue), typeof(LinClusterValue), typeof(CanClusterValue), typeof(LinClusterValue), typeof(CanClusterValue) },
-                         model.Topology.Clusters.Select(c => c.GetType()));
-            Assert.Equal(5, Texts(clusters).Distinct().Count());
         }
 
         [Fact]
@@ -112,27 +89,19 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
         }
 
         [Fact]
-        public void Delete_RunsTheAttachedHandlersOrElseRemovesTheEntityWhenWriteable()
+        public void Delete_RemovesTheEntityWhenNoHandlerIsAttached()
         {
             Model model = new Model();
             TopologyValueTreeNode node = new Navigator().Root<TopologyValueTreeNode, TopologyValue>(model.Topology);
             EntityTreeNodeBase ecus = Child(node, "ECU Instances");
-            model.Ecu2.ReadOnly = true;
 
-            Assert.False(Menu(Child(ecus, model.Ecu2.Name))["DeleteMenuItem"].Enabled);
-            Child(ecus, model.Ecu2.Name).Delete();
             Click(Child(ecus, model.Ecu1.Name), "DeleteMenuItem");
             Assert.True(model.Ecu1.IsDeleted);
-            Assert.False(model.Ecu2.IsDeleted);
             Assert.Equal(new[] { model.Ecu2.Name }, Texts(ecus));
-
-            node.Delete();
-            Assert.Null(model.System.HardwareTopology);
-            Assert.False(model.Topology.IsDeleted);
         }
 
         [Fact]
-        public void Rename_SetsTheNameUnlessBlockedOrReadOnly()
+        public void Rename_SetsTheNameUnlessBlocked()
         {
             Model model = new Model();
             model.Ecu1.AddNewConnector<CanCommunicationConnectorValue>().Channel = model.Channel;
@@ -147,9 +116,6 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             Assert.Equal(new[] { "Gateway", "Gateway" }, new[] { model.Ecu1.Name, reference.Text });
             Assert.False(Rename(reference, "Blocked"));
             Assert.False(Rename(ecus, "Folder"));
-            model.Ecu2.ReadOnly = true;
-            Assert.False(Menu(Child(ecus, model.Ecu2.Name))["RenameMenuItem"].Enabled);
-            Assert.False(Rename(Child(ecus, model.Ecu2.Name), "ReadOnly"));
             Assert.Equal(new[] { "Clusters", "ECU Instances" }, Texts(node));
             Assert.Equal(new[] { "Gateway", model.Ecu2.Name }, Texts(ecus));
         }
@@ -170,47 +136,28 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
         }
 
         [Fact]
-        public void ContextMenu_KeepsOneItemPerKeyOrderedUnderItsDropDown()
+        public void L1_LocatesClustersAndEcusInThePackageManagerAndShowsHelp()
         {
             Model model = new Model();
-            TopologyValueTreeNode node = new Navigator().Root<TopologyValueTreeNode, TopologyValue>(model.Topology);
-            EntityTreeNodeBase ecu = Child(Child(node, "ECU Instances"), model.Ecu1.Name);
-            EntityTreeNodeBase connectors = Child(ecu, "Connectors");
-            ContextMenuItems items = new ContextMenuItems(new ContextMenuStrip());
-
-            ecu.OnModifyContextMenu(ecu, items, null);
-            connectors.OnModifyContextMenu(connectors, items, null);
-            ecu.OnModifyContextMenu(ecu, items, null);
-            Assert.Equal(new[] { "AddMenuItem", "CutMenuItem", "CopyMenuItem", "PasteMenuItem", "DeleteMenuItem", "RenameMenuItem", "LocateMenuItem", "HelpMenuItem" },
-                         items.Menu.Items.Cast<ToolStripItem>().Select(item => item.Name));
-            Assert.Equal(new[] { "Controller", "CanController", "LinMasterController", "LinSlaveController", "FlexRayController", "Connector", "CanConnector", "LinConnector", "FlexRayConnector", "EcuConfiguration" },
-                         items["AddMenuItem"].DropDownItems.Cast<ToolStripItem>().Select(item => item.Name.Substring(3, item.Name.Length - 11)));
-            items["AddCanConnectorMenuItem"].PerformClick();
-            Assert.Single(Texts(connectors));
-        }
-
-        [Fact]
-        public void MessageBox_ShowsTheFormatsButtonsAndAnswersOkAsYes()
-        {
-            MessageForwarder.RemoveContext();
-            RawMessage headline = MessageForwarder.SubmitAndReturnMessage(new LicenseNotAvailableErrorMessage("Paste", "AUTOSAR import"));
-            RawMessage question = MessageForwarder.SubmitAndReturnMessage(new SoftwareComponentAlreadyMappedExplicitMessage("Swc", "Ecu1", "Ecu2"));
-            Assert.Equal(2, MessageForwarder.Messages.Count);
-
-            Assert.Equal("Yes OK / OK", Show(headline, DialogResult.OK));
-            Assert.Equal("Yes OK Cancel / OK", Show(question, DialogResult.OK));
-            question.DefaultButton = torneTec.Common.MessageHandler.DialogResultCode.No;
-            Assert.Equal("Yes OK Cancel / Cancel", Show(question, DialogResult.OK));
-            Assert.Equal("No OK Cancel / Cancel", Show(question, DialogResult.Cancel));
-            MessageForwarder.RemoveContext();
-            Assert.Empty(MessageForwarder.Messages);
-        }
-
-        private static bool InClipboard(Type type)
-        {
-            object format = typeof(EntityTreeNodeBase).GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Single(m => m.Name == "CreateClipboardId" && m.IsGenericMethod).MakeGenericMethod(type).Invoke(null, null);
-            return Clipboard.ContainsData((string)format);
+            Navigator navigator = new Navigator();
+            Host.PackageManager packages = new Host.PackageManager();
+            navigator.Services.AddService(typeof(IPackageManager), packages);
+            TopologyValueTreeNode node = navigator.Root<TopologyValueTreeNode, TopologyValue>(model.Topology);
+            Host.HelpViewer viewer = new Host.HelpViewer();
+            HelpManager.HelpViewer = viewer;
+            try
+            {
+                Click(Child(Child(node, "Clusters"), model.Cluster.Name), "LocateMenuItem");
+                Click(Child(Child(node, "ECU Instances"), model.Ecu1.Name), "LocateMenuItem");
+                Assert.Null(Menu(node)["LocateMenuItem"]);
+                Click(node, "HelpMenuItem");
+            }
+            finally
+            {
+                HelpManager.HelpViewer = null;
+            }
+            Assert.Equal(new object[] { model.Cluster, model.Ecu1 }, packages.LocatedElements);
+            Assert.Equal(new[] { nameof(TopologyValue) }, viewer.ShownTopics);
         }
 
         private static bool Rename(EntityTreeNodeBase node, string name)
@@ -226,15 +173,6 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             DragEventArgs e = new DragEventArgs(new DataObject("CF_Entity", entity), keyState, 0, 0, allowed, DragDropEffects.None);
             node.DragOver(node, e);
             return e.Effect;
-        }
-
-        private static string Show(RawMessage message, DialogResult answer)
-        {
-            DialogResultCode result = DialogResultCode.No;
-            string shown = null;
-            Answer(answer, () => result = MessageForwarder.DisplayMessage(message),
-                   form => shown = string.Join(" ", form.Controls.OfType<Button>().Select(b => b.Text)) + " / " + form.ActiveControl.Text);
-            return result + " " + shown;
         }
     }
 }

@@ -143,6 +143,8 @@ namespace torneTec.SystemDesk.Entities.Topology
 
                         this.channels.SourceCollection = null;
                         this.ecus.SourceCollection = null;
+                        // The old folders go; the new entity gets its own below.
+                        this.Nodes.Clear();
                     }
 
                     base.Entity = value;
@@ -319,7 +321,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                                             if (this.Entity is CanClusterValue && entity is CanPhysicalChannelValue ||
                                                 this.Entity is LinClusterValue && entity is LinPhysicalChannelValue ||
                                                 this.Entity is FlexrayClusterValue && entity is FlexrayPhysicalChannelValue ||
-                                                entity is PhysicalChannelValue)
+                                                this.Entity.GetType() == typeof(CommunicationClusterValue) && entity is PhysicalChannelValue)
                                             {
                                                 CopyPhysicalChannelValue((PhysicalChannelValue)entity);
                                             }

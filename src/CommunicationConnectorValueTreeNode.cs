@@ -111,6 +111,8 @@ namespace torneTec.SystemDesk.Entities.Topology
 
                         this.inports.Tag = null;
                         this.outports.Tag = null;
+                        // The old folders go; the new entity gets its own below.
+                        this.Nodes.Clear();
 
                         this.Entity.NotifyDeleted -= this.NotifyDeleted;
                         // The controller and channel are read again at unhook time. If either was
@@ -134,9 +136,8 @@ namespace torneTec.SystemDesk.Entities.Topology
                     if (value != null) {
 
                         // Each assignment of a non-null entity appends fresh inports and outports
-                        // folders under this node. Clearing the old entity only resets the Tags
-                        // and source collections; it does not remove the folder nodes appended
-                        // before.
+                        // folders under this node. The folders of the old entity were removed
+                        // above.
                         inports = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.InportsFolderName }, this,
                             new Func<int, TreeListNodes, IntermediateTreeNode>((treelist_id, treelist_owner) => new IntermediateTreeNode(treelist_id, treelist_owner)));
                         // OnModifyContextMenu compares the context object to this Tag by
@@ -262,7 +263,7 @@ namespace torneTec.SystemDesk.Entities.Topology
         /// </summary>
         private void Channel_PropertyChanged (object sender, PropertyChangedEventArgs e) {
             PhysicalChannelValue phyChannel = sender as PhysicalChannelValue;
-            if (e.PropertyName == "Name" && phyChannel != null) {
+            if (e.PropertyName == "Name" && phyChannel != null && this.Entity != null) {
                 // A channel that is no longer the entity's channel is a leftover subscription, and
                 // it is removed here.
                 if (phyChannel == Entity.Channel) {
@@ -278,8 +279,8 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         private void Controller_PropertyChanged (object sender, PropertyChangedEventArgs e) {
             CommunicationControllerValue communicationController = sender as CommunicationControllerValue;
-            // The null check on Entity covers events that arrive while the node has no connector.
-            // Channel_PropertyChanged has no such check.
+            // The null check on Entity covers events that arrive while the node has no connector,
+            // as in Channel_PropertyChanged.
             if (e.PropertyName == "Name" && communicationController != null && this.Entity != null) {
                 if (communicationController == this.Entity.CommunicationController) {
                     this.SetTreeNodeText();

@@ -144,6 +144,8 @@ namespace torneTec.SystemDesk.Entities.Topology
                         mappedSwcsCollection.SourceCollection = null;
                         ecuConfigurations.SourceCollection = null;
                         ipduGroupsCollection.SourceCollection = null;
+                        // The old folders go; the new entity gets its own below.
+                        Nodes.Clear();
                     }
 
                     base.Entity = value;
@@ -429,16 +431,15 @@ namespace torneTec.SystemDesk.Entities.Topology
 
                         if (Core.MessageForwarder.DisplayMessage(msgResult) == Core.DialogResultCode.Yes)
                         {
-                            // Each step is checked on its own. If the old unit refuses the
-                            // removal, the add below is still attempted, so the component can end
-                            // up mapped to both units if both checks pass.
+                            // The add is attempted only once the old unit allowed the removal,
+                            // so the component is never mapped to both units.
                             if (swc.Ecu.CheckRemoveMappedSoftwareComponentValue(swc))
                             {
                                 swc.Ecu.RemoveMappedSoftwareComponentValue(swc);
-                            }
-                            if (Entity.CheckAddMappedSoftwareComponentValue(swc))
-                            {
-                                Entity.AddMappedSoftwareComponentValue(swc);
+                                if (Entity.CheckAddMappedSoftwareComponentValue(swc))
+                                {
+                                    Entity.AddMappedSoftwareComponentValue(swc);
+                                }
                             }
                         }
 

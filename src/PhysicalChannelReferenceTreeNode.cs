@@ -226,6 +226,8 @@ namespace torneTec.SystemDesk.Entities.Topology
                   this.frameTriggerings.SourceCollection = null;
                   this.iPduTriggerings.SourceCollection = null;
                   this.iSignalTriggerings.SourceCollection = null;
+                  // The old folders go; the new entity gets its own below.
+                  this.Nodes.Clear();
                }
 
                // The base entity is set before the new folders are built, because the filters

@@ -151,6 +151,8 @@ namespace torneTec.SystemDesk.Entities.Topology
             signalTriggerings.SourceCollection = null;
 
             linScheduleTables.SourceCollection = null;
+            // The old folders go; the new entity gets its own below.
+            Nodes.Clear();
           }
 
           base.Entity = value;

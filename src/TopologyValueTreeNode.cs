@@ -223,6 +223,8 @@ namespace torneTec.SystemDesk.Entities.Topology
                         // mirroring its lists once this node shows a different topology or none.
                         ecus.SourceCollection = null;
                         clusters.SourceCollection = null;
+                        // The old folders go; the new entity gets its own below.
+                        Nodes.Clear();
                     }
 
                     base.Entity = value;

@@ -41,6 +41,12 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             EntityTreeNodeBase channel = Child(Child(ecu, controller.Name), model.Channel.Name);
             Assert.Equal(CanFolders, Texts(channel));
             Assert.Equal(new[] { "F1", "P1", "S1" }, CanFolders.SelectMany(folder => Texts(Child(channel, folder))));
+
+            // A node given another entity shows only the folders of that entity.
+            ((PhysicalChannelReferenceTreeNode)channel).Entity = new Model().Channel;
+            Assert.Equal(CanFolders, Texts(channel));
+            ((CommunicationClusterValueTreeNode)cluster).Entity = new Model().Cluster;
+            Assert.Equal(new[] { "Channels", "ECU Instances" }, Texts(cluster));
         }
 
         [Fact]
@@ -96,6 +102,11 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
 
             Child(Child(clusters, lin.Name), "Channels").Nodes.Cast<EntityTreeNodeBase>().Single().Copy();
             Assert.False(first.CanPaste);
+
+            // Of a mixed multi-selection only the channels of the cluster's bus kind are pasted.
+            EntityTreeNodeBase.CopyMultiSelection(new[] { Child(Child(first, "Channels"), name), Child(Child(clusters, lin.Name), "Channels").Nodes.Cast<EntityTreeNodeBase>().Single() });
+            Assert.Empty(Answer(DialogResult.OK, () => first.Paste()));
+            Assert.Equal(4, model.Cluster.PhysicalChannels.Count);
         }
 
         [Fact]
@@ -156,6 +167,9 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             Assert.Equal(CanFolders.Concat(new[] { "Schedule Tables" }), Texts(linNode));
             Assert.Equal(new[] { table.Name }, Texts(Child(linNode, "Schedule Tables")));
             Assert.Equal(CanFolders.Skip(1), Texts(ChannelNode(plain)));
+
+            ((PhysicalChannelValueTreeNode)linNode).Entity = model.Channel;
+            Assert.Equal(CanFolders, Texts(linNode));
         }
 
         [Fact]

@@ -47,6 +47,11 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             Assert.Equal(connector.Name, node.Text);
             node.AfterLabelEdit(node, new EntityTreeNodeLabelEditEventArgs("Con"));
             Assert.Equal("Con : " + second.Name, node.Text);
+
+            // A channel replaced before the node lost its connector may still be renamed.
+            connector.Channel = model.Cluster.AddNewPhysicalChannel();
+            node.Entity = null;
+            second.Name = "Gone";
         }
 
         [Fact]

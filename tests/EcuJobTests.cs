@@ -55,6 +55,9 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             // Unmapping the owner shows the inner composition, which is still mapped.
             Click(Child(Child(node, Mapped), "Outer"), "DeleteMenuItem");
             Assert.Equal(new[] { "Inner", "Atomic" }, Texts(Child(node, Mapped)));
+
+            node.Entity = m.Ecu2;
+            Assert.Equal(new[] { Controllers, Connectors, Mapped, Configs, Groups }, Texts(node));
         }
 
         [Fact]

@@ -73,7 +73,8 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             EntityTreeNodeBase channels = Child(Child(clusters, model.Cluster.Name), "Channels");
 
             EntityTreeNodeBase.CutMultiSelection(new[] { Child(channels, can.Name), Child(Child(Child(clusters, lin.Owner.Name), "Channels"), lin.Name) });
-            Assert.Single(Answer(DialogResult.OK, () => Child(clusters, target.Name).Paste()));
+            // The LIN channel is not of the target's bus kind: it is left out, with no message.
+            Assert.Empty(Answer(DialogResult.OK, () => Child(clusters, target.Name).Paste()));
             Assert.True(can.IsDeleted);
             Assert.False(lin.IsDeleted);
             Assert.NotNull(lin.Owner);

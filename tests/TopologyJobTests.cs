@@ -29,6 +29,9 @@ namespace torneTec.SystemDesk.Entities.Topology.Tests
             model.Topology.Ecus.Move(1, 0);
             Assert.Equal(new[] { third.Name, model.Ecu2.Name }, Texts(ecus));
             Assert.Equal(new[] { model.Cluster.Name }, Texts(Child(node, "Clusters")));
+
+            node.Entity = new Model().Topology;
+            Assert.Equal(new[] { "Clusters", "ECU Instances" }, Texts(node));
         }
 
         [Fact]

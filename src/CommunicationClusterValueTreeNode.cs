@@ -378,17 +378,17 @@ namespace torneTec.SystemDesk.Entities.Topology
                                                                        item =>
                                                                            {
                 ElementCheckResult checkResult = ElementCheckResult.Empty;
-                PhysicalChannelValue cluster = item as PhysicalChannelValue;
-                CommunicationClusterValue testOwner = item.Owner as CommunicationClusterValue;
+                PhysicalChannelValue channel = item as PhysicalChannelValue;
+                CommunicationClusterValue oldOwner = item.Owner as CommunicationClusterValue;
 
-                if (cluster != null && testOwner != null)
+                if (channel != null && oldOwner != null)
                 {
                     // The target index is Count, so the moved channel is appended at the end of
                     // this cluster's channel list. The move runs only when the check passes.
-                    checkResult = testOwner.CheckMovePhysicalChannelTo(cluster, this.Entity.PhysicalChannels, this.Entity.PhysicalChannels.Count);
+                    checkResult = oldOwner.CheckMovePhysicalChannelTo(channel, this.Entity.PhysicalChannels, this.Entity.PhysicalChannels.Count);
                     if (checkResult)
                     {
-                        testOwner.MovePhysicalChannelTo(cluster, this.Entity.PhysicalChannels, this.Entity.PhysicalChannels.Count);
+                        oldOwner.MovePhysicalChannelTo(channel, this.Entity.PhysicalChannels, this.Entity.PhysicalChannels.Count);
                     }
                 }
 

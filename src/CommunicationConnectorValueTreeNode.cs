@@ -139,40 +139,40 @@ namespace torneTec.SystemDesk.Entities.Topology
                         // folders under this node. The folders of the old entity were removed
                         // above.
                         inports = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.InportsFolderName }, this,
-                            new Func<int, TreeListNodes, IntermediateTreeNode>((treelist_id, treelist_owner) => new IntermediateTreeNode(treelist_id, treelist_owner)));
+                            new Func<int, TreeListNodes, IntermediateTreeNode>((treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
                         // OnModifyContextMenu compares the context object to this Tag by
                         // reference, to tell the inports folder from the outports folder.
                         inports.Tag = value.InPorts;
                         // The folder node has to exist before SourceCollection is set. The
                         // collection creates its child nodes under CollectionParentTreeNode.
                         this.inFramePorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.FramePortsFolderName }, inports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>>((treelist_id, treelist_owner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelist_id, treelist_owner, this.inFramePorts)));
+                            new Func<int, TreeListNodes, CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelistId, treelistOwner, this.inFramePorts)));
                         this.inFramePorts.SourceCollection = value.IncomingFramePorts;
                         // OnModifyContextMenu matches this Tag against the entity's port lists by
                         // reference, to choose which single add command to offer.
                         this.inFramePorts.CollectionParentTreeNode.Tag = value.IncomingFramePorts;
                         this.inPduPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.IPduPortsFolderName }, inports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>>((treelist_id, treelist_owner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelist_id, treelist_owner, this.inPduPorts)));
+                            new Func<int, TreeListNodes, CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelistId, treelistOwner, this.inPduPorts)));
                         this.inPduPorts.SourceCollection = value.IncomingIPduPorts;
                         this.inPduPorts.CollectionParentTreeNode.Tag = value.IncomingIPduPorts;
                         this.inSignalPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.SignalPortsFolderName }, inports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>>((treelist_id, treelist_owner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelist_id, treelist_owner, this.inSignalPorts)));
+                            new Func<int, TreeListNodes, CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelistId, treelistOwner, this.inSignalPorts)));
                         this.inSignalPorts.SourceCollection = value.IncomingSignalPorts;
                         this.inSignalPorts.CollectionParentTreeNode.Tag = value.IncomingSignalPorts;
 
                         outports = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.OutportsFolderName }, this,
-                            new Func<int, TreeListNodes, IntermediateTreeNode>((treelist_id, treelist_owner) => new IntermediateTreeNode(treelist_id, treelist_owner)));
+                            new Func<int, TreeListNodes, IntermediateTreeNode>((treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
                         outports.Tag = value.OutPorts;
                         this.outFramePorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.FramePortsFolderName }, outports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>>((treelist_id, treelist_owner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelist_id, treelist_owner, this.outFramePorts)));
+                            new Func<int, TreeListNodes, CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelistId, treelistOwner, this.outFramePorts)));
                         this.outFramePorts.SourceCollection = value.OutgoingFramePorts;
                         this.outFramePorts.CollectionParentTreeNode.Tag = value.OutgoingFramePorts;
                         this.outPduPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.IPduPortsFolderName }, outports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>>((treelist_id, treelist_owner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelist_id, treelist_owner, this.outPduPorts)));
+                            new Func<int, TreeListNodes, CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelistId, treelistOwner, this.outPduPorts)));
                         this.outPduPorts.SourceCollection = value.OutgoingIPduPorts;
                         this.outPduPorts.CollectionParentTreeNode.Tag = value.OutgoingIPduPorts;
                         this.outSignalPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.SignalPortsFolderName }, outports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>>((treelist_id, treelist_owner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelist_id, treelist_owner, this.outSignalPorts)));
+                            new Func<int, TreeListNodes, CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelistId, treelistOwner, this.outSignalPorts)));
                         this.outSignalPorts.SourceCollection = value.OutgoingSignalPorts;
                         this.outSignalPorts.CollectionParentTreeNode.Tag = value.OutgoingSignalPorts;
 
@@ -441,10 +441,9 @@ namespace torneTec.SystemDesk.Entities.Topology
             if (treeNodeToMove == null) {
                 return;
             }
-            // The variable name says next, but it holds the previous sibling. It is used only to
-            // stop at the first position.
-            EntityTreeNodeBase nextNode = treeNodeToMove.PrevNode as EntityTreeNodeBase;
-            if (nextNode == null) {
+            // The previous sibling is used only to stop at the first position.
+            EntityTreeNodeBase previousNode = treeNodeToMove.PrevNode as EntityTreeNodeBase;
+            if (previousNode == null) {
                 return;
             }
 

@@ -18,11 +18,11 @@ namespace torneTec.SystemDesk.Entities.Topology
         private FilteredEntityTreeNodeCollection<CommunicationControllerReferenceTreeNode, CommunicationControllerValue> controllers;
 
         /// <summary>
-        /// The cluster that contains this topology.
+        /// The cluster that contains this ECU reference.
         /// </summary>
         private CommunicationClusterValue referencedCluster;
 
-        /// <summary>Finds the cluster that contains this topology.</summary>
+        /// <summary>Finds the cluster that contains this ECU reference.</summary>
         private void FindReferencedCluster()
         {
             // Walks up from the direct parent, and the nearest enclosing

@@ -237,7 +237,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                if (value != null)
                {
                   // Create the nodes to hold our filtered lists.
-                  // Inertion frameTriggerings.
+                  // Insertion of frameTriggerings.
                   if (value.GetType() != typeof(PhysicalChannelValue))
                   {
                      this.frameTriggeringsNode = (IntermediateTreeNode)this.TreeList.AppendNode(
@@ -255,7 +255,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                      base.TreeList.SetNodeIndex(this.frameTriggerings.CollectionParentTreeNode, 0);
                   }
 
-                  // Inertion pduTriggerings.
+                  // Insertion of pduTriggerings.
                   this.pduTriggeringsNode = (IntermediateTreeNode)this.TreeList.AppendNode(
                                                   new object[] { Resources.IPduTriggeringsFolderName },
                                                   this,
@@ -264,7 +264,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                   this.iPduTriggerings.CollectionParentTreeNode = this.pduTriggeringsNode;
                   this.iPduTriggerings.SourceCollection = value.IPduTriggerings;
 
-                  // Inertion signalTriggerings.
+                  // Insertion of signalTriggerings.
                   this.signalTriggeringsNode = (IntermediateTreeNode)this.TreeList.AppendNode(
                                                      new object[] { Resources.ISignalTriggeringsFolderName },
                                                      this,
@@ -306,11 +306,11 @@ namespace torneTec.SystemDesk.Entities.Topology
 
          // One port on the given ECU is enough to show the triggering. A triggering with no frame
          // ports is always filtered out.
-         foreach(ObjectReference frameport in triggering.FramePorts)
+         foreach(ObjectReference framePort in triggering.FramePorts)
          {
             // CheckGetTarget must come first, because the && chain only reads Target when the
             // reference resolves. A port matches when its owner's owner is the referenced ECU.
-            if(frameport.CheckGetTarget() && frameport.Target is CommConnectorPortValue && ((frameport.Target as CommConnectorPortValue).Owner as CommunicationConnectorValue).Owner as EcuInstanceValue == this.referencedEcu)
+            if(framePort.CheckGetTarget() && framePort.Target is CommConnectorPortValue && ((framePort.Target as CommConnectorPortValue).Owner as CommunicationConnectorValue).Owner as EcuInstanceValue == this.referencedEcu)
             {
                return true;
             }
@@ -417,27 +417,27 @@ namespace torneTec.SystemDesk.Entities.Topology
          // expanded.
          if (this.IsExpanded)
          {
-            foreach (EntityTreeNodeBase rootTrees in this.Nodes)
+            foreach (EntityTreeNodeBase folder in this.Nodes)
             {
                // Folders are recognised by their display text. Changing a folder name resource
                // without keeping it unique would break this matching.
-               if (rootTrees.Text == Resources.FrameTriggeringsFolderName && this.frameTriggerings.SourceCollection != null)
+               if (folder.Text == Resources.FrameTriggeringsFolderName && this.frameTriggerings.SourceCollection != null)
                {
-                  foreach (FrameTriggeringReferenceTreeNode triggering in rootTrees.Nodes.OfType<FrameTriggeringReferenceTreeNode>())
+                  foreach (FrameTriggeringReferenceTreeNode triggering in folder.Nodes.OfType<FrameTriggeringReferenceTreeNode>())
                   {
                      triggering.SynchronizeContainedLists();
                   }
                }
-               if (rootTrees.Text == Resources.IPduTriggeringsFolderName && this.iPduTriggerings.SourceCollection != null)
+               if (folder.Text == Resources.IPduTriggeringsFolderName && this.iPduTriggerings.SourceCollection != null)
                {
-                  foreach (IPduTriggeringReferenceTreeNode triggering in rootTrees.Nodes.OfType<IPduTriggeringReferenceTreeNode>())
+                  foreach (IPduTriggeringReferenceTreeNode triggering in folder.Nodes.OfType<IPduTriggeringReferenceTreeNode>())
                   {
                      triggering.SynchronizeContainedLists();
                   }
                }
-               if (rootTrees.Text == Resources.ISignalTriggeringsFolderName && this.iSignalTriggerings.SourceCollection != null)
+               if (folder.Text == Resources.ISignalTriggeringsFolderName && this.iSignalTriggerings.SourceCollection != null)
                {
-                  foreach (ISignalTriggeringReferenceTreeNode triggering in rootTrees.Nodes.OfType<ISignalTriggeringReferenceTreeNode>())
+                  foreach (ISignalTriggeringReferenceTreeNode triggering in folder.Nodes.OfType<ISignalTriggeringReferenceTreeNode>())
                   {
                      triggering.SynchronizeContainedLists();
                   }

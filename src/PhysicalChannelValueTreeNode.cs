@@ -643,16 +643,16 @@ namespace torneTec.SystemDesk.Entities.Topology
         ElementCheckResult checkResult = ElementCheckResult.Empty;
 
         FrameTriggeringValue frameTriggering = item as FrameTriggeringValue;
-        PhysicalChannelValue physicalChanel = item.Owner as PhysicalChannelValue;
-        if (frameTriggering != null && physicalChanel != null)
+        PhysicalChannelValue physicalChannel = item.Owner as PhysicalChannelValue;
+        if (frameTriggering != null && physicalChannel != null)
         {
           // Passing Count as the index adds the moved triggering at the end of this channel's
           // list. The source channel checks the move first and performs it only if the check
           // passes.
-          checkResult = physicalChanel.CheckMoveFrameTriggeringTo(frameTriggering, Entity.FrameTriggerings, Entity.FrameTriggerings.Count);
+          checkResult = physicalChannel.CheckMoveFrameTriggeringTo(frameTriggering, Entity.FrameTriggerings, Entity.FrameTriggerings.Count);
           if (checkResult)
           {
-            physicalChanel.MoveFrameTriggeringTo(frameTriggering, Entity.FrameTriggerings, Entity.FrameTriggerings.Count);
+            physicalChannel.MoveFrameTriggeringTo(frameTriggering, Entity.FrameTriggerings, Entity.FrameTriggerings.Count);
           }
         }
 
@@ -685,13 +685,13 @@ namespace torneTec.SystemDesk.Entities.Topology
         ElementCheckResult checkResult = ElementCheckResult.Empty;
 
         IPduTriggeringValue pduTriggering = item as IPduTriggeringValue;
-        PhysicalChannelValue physicalChanel = item.Owner as PhysicalChannelValue;
-        if (pduTriggering != null && physicalChanel != null)
+        PhysicalChannelValue physicalChannel = item.Owner as PhysicalChannelValue;
+        if (pduTriggering != null && physicalChannel != null)
         {
-          checkResult = physicalChanel.CheckMoveIPduTriggeringTo(pduTriggering, Entity.IPduTriggerings, Entity.IPduTriggerings.Count);
+          checkResult = physicalChannel.CheckMoveIPduTriggeringTo(pduTriggering, Entity.IPduTriggerings, Entity.IPduTriggerings.Count);
           if (checkResult)
           {
-            physicalChanel.MoveIPduTriggeringTo(pduTriggering, Entity.IPduTriggerings, Entity.IPduTriggerings.Count);
+            physicalChannel.MoveIPduTriggeringTo(pduTriggering, Entity.IPduTriggerings, Entity.IPduTriggerings.Count);
           }
         }
 
@@ -724,13 +724,13 @@ namespace torneTec.SystemDesk.Entities.Topology
         ElementCheckResult checkResult = ElementCheckResult.Empty;
 
         ISignalTriggeringValue signalTriggering = item as ISignalTriggeringValue;
-        PhysicalChannelValue physicalChanel = item.Owner as PhysicalChannelValue;
-        if (signalTriggering != null && physicalChanel != null)
+        PhysicalChannelValue physicalChannel = item.Owner as PhysicalChannelValue;
+        if (signalTriggering != null && physicalChannel != null)
         {
-          checkResult = physicalChanel.CheckMoveISignalTriggeringTo(signalTriggering, Entity.ISignalTriggerings, Entity.ISignalTriggerings.Count);
+          checkResult = physicalChannel.CheckMoveISignalTriggeringTo(signalTriggering, Entity.ISignalTriggerings, Entity.ISignalTriggerings.Count);
           if (checkResult)
           {
-            physicalChanel.MoveISignalTriggeringTo(signalTriggering, Entity.ISignalTriggerings, Entity.ISignalTriggerings.Count);
+            physicalChannel.MoveISignalTriggeringTo(signalTriggering, Entity.ISignalTriggerings, Entity.ISignalTriggerings.Count);
           }
         }
 

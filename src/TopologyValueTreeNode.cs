@@ -237,7 +237,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                             new object[] { Properties.Resources.ClustersFolderName },
                             this,
                             new Func<int, TreeListNodes, CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>>(
-                                (treelist_id, treelist_owner) => new CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>(treelist_id, treelist_owner, clusters)));
+                                (treelistId, treelistOwner) => new CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>(treelistId, treelistOwner, clusters)));
                         clusters.CollectionParentTreeNode = clustersNode;
                         // The source collection is bound only after the folder node exists and has
                         // been assigned as CollectionParentTreeNode, so that children created from
@@ -254,7 +254,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                             new object[] { Properties.Resources.EcusFolderName },
                             this,
                             new Func<int, TreeListNodes, CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>>(
-                                (treelist_id, treelist_owner) => new CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>(treelist_id, treelist_owner, ecus)));
+                                (treelistId, treelistOwner) => new CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>(treelistId, treelistOwner, ecus)));
                         ecus.CollectionParentTreeNode = ecusNode;
                         ecus.SourceCollection = value.Ecus;
                         // Paste onto the ECUs folder is gated by CanPasteEcu and handled by
@@ -370,23 +370,23 @@ namespace torneTec.SystemDesk.Entities.Topology
         {
             // The new cluster is selected and opened for editing in the Clusters folder right
             // after it is created.
-            CanClusterValue newcluster = Entity.AddNewCluster<CanClusterValue>();
+            CanClusterValue newCluster = Entity.AddNewCluster<CanClusterValue>();
 
-            clusters.SelectAndEditChild(newcluster);
+            clusters.SelectAndEditChild(newCluster);
         }
 
         private void AddLinCluster(object sender, EventArgs e)
         {
-            LinClusterValue newcluster = Entity.AddNewCluster<LinClusterValue>();
+            LinClusterValue newCluster = Entity.AddNewCluster<LinClusterValue>();
 
-            clusters.SelectAndEditChild(newcluster);
+            clusters.SelectAndEditChild(newCluster);
         }
         
         private void AddFlexRayCluster(object sender, EventArgs e)
         {
-            FlexrayClusterValue newcluster = Entity.AddNewCluster<FlexrayClusterValue>();
+            FlexrayClusterValue newCluster = Entity.AddNewCluster<FlexrayClusterValue>();
 
-            clusters.SelectAndEditChild(newcluster);
+            clusters.SelectAndEditChild(newCluster);
         }
 
         private void PasteEcu(object sender, EventArgs e)
@@ -846,10 +846,10 @@ namespace torneTec.SystemDesk.Entities.Topology
             // the effect is left unchanged.
             if (e.Data.GetDataPresent("CF_Entity"))
             {
-                Object tdata = e.Data.GetData("CF_Entity");
-                if (tdata is EcuInstanceValue)
+                object data = e.Data.GetData("CF_Entity");
+                if (data is EcuInstanceValue)
                 {
-                    EcuInstanceValue source = (EcuInstanceValue)tdata;
+                    EcuInstanceValue source = (EcuInstanceValue)data;
 
                     bool moveOperation = true;
                     // Dragging an entity already owned by this topology is treated as a non-move
@@ -863,9 +863,9 @@ namespace torneTec.SystemDesk.Entities.Topology
                     e.Effect =
                        DetermineDragDropEffect(e, moveOperation);
                 }
-                else if (tdata is CommunicationClusterValue)
+                else if (data is CommunicationClusterValue)
                 {
-                    CommunicationClusterValue source = (CommunicationClusterValue)tdata;
+                    CommunicationClusterValue source = (CommunicationClusterValue)data;
 
                     bool moveOperation = true;
                     if (source.Owner == Entity)
@@ -883,8 +883,8 @@ namespace torneTec.SystemDesk.Entities.Topology
         {
             if (e.Data.GetDataPresent("CF_Entity"))
             {
-                object tdata = e.Data.GetData("CF_Entity");
-                if (tdata is EcuInstanceValue)
+                object data = e.Data.GetData("CF_Entity");
+                if (data is EcuInstanceValue)
                 {
                     // The ECU license check applies to both moving and copying a dropped ECU. When
                     // it fails, the drop is ignored without a message.
@@ -894,24 +894,24 @@ namespace torneTec.SystemDesk.Entities.Topology
                         // nothing.
                         if (e.Effect == DragDropEffects.Move)
                         {
-                            MoveEcuInstanceValue((EcuInstanceValue)tdata);
+                            MoveEcuInstanceValue((EcuInstanceValue)data);
                         }
                         else if (e.Effect == DragDropEffects.Copy)
                         {
-                            CopyEcuInstanceValue((EcuInstanceValue)tdata);
+                            CopyEcuInstanceValue((EcuInstanceValue)data);
                         }
                     }
                 }
-                else if (tdata is CommunicationClusterValue)
+                else if (data is CommunicationClusterValue)
                 {
                     // Dropped clusters need no license check, unlike ECUs.
                     if (e.Effect == DragDropEffects.Move)
                     {
-                        MoveCommunicationClusterValue((CommunicationClusterValue)tdata);
+                        MoveCommunicationClusterValue((CommunicationClusterValue)data);
                     }
                     else if (e.Effect == DragDropEffects.Copy)
                     {
-                        CopyCommunicationClusterValue((CommunicationClusterValue)tdata);
+                        CopyCommunicationClusterValue((CommunicationClusterValue)data);
                     }
                 }
             }

@@ -3,8 +3,8 @@ using torneTec.SystemDesk.Core;
 namespace torneTec.SystemDesk.Entities.Topology.TreeNodes.Messages
 {
     /// <summary>
-    /// This class represents the SwComponentAlreadyMappedMessage which is raised if a component is already mapped to another ECU
-    /// and then this component placed independendly to another ECU.
+    /// This class represents the SoftwareComponentAlreadyMappedExplicitMessage which is raised if a component is already mapped to another ECU
+    /// and then this component is placed independently on another ECU.
     /// </summary>
     public class SoftwareComponentAlreadyMappedExplicitMessage : RawMessage
     {

@@ -3,8 +3,8 @@ using torneTec.SystemDesk.Core;
 namespace torneTec.SystemDesk.Entities.Topology.TreeNodes.Messages
 {
     /// <summary>
-    /// This class represents the SwComponentAlreadyMappedMessage which is raised if a composition is first mapped to an ECU
-    /// and then a component of that compostion shall mapped to another ECU.
+    /// This class represents the SoftwareComponentAlreadyMappedImplicitMessage which is raised if a composition is first mapped to an ECU
+    /// and then a component of that composition shall be mapped to another ECU.
     /// </summary>
     public class SoftwareComponentAlreadyMappedImplicitMessage : RawMessage
     {

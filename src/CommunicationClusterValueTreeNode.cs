@@ -154,11 +154,11 @@ namespace torneTec.SystemDesk.Entities.Topology
                         // The two folder nodes are created here, in this order, under this node.
                         // SynchronizeContainedLists later finds the ECU folder by its display
                         // text.
-                        IntermediateTreeNode parent = (IntermediateTreeNode)this.TreeList.AppendNode(new object[] { Properties.Resources.ChannelFolderName }, this, (Func<int, TreeListNodes, IntermediateTreeNode>)((treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                        IntermediateTreeNode parent = this.TreeList.AppendNode(new object[] { Properties.Resources.ChannelFolderName }, this, (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
                         this.channels.CollectionParentTreeNode = parent;
                         this.channels.SourceCollection = value.PhysicalChannels;
 
-                        parent = (IntermediateTreeNode)this.TreeList.AppendNode(new object[] { Properties.Resources.EcusFolderName }, this, (Func<int, TreeListNodes, IntermediateTreeNode>)((treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                        parent = this.TreeList.AppendNode(new object[] { Properties.Resources.EcusFolderName }, this, (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
                         this.ecus.CollectionParentTreeNode = parent;
                         // The ECUs come from the owning topology, not from the cluster itself.
                         // This assumes the cluster's owner is a TopologyValue.

@@ -138,41 +138,41 @@ namespace torneTec.SystemDesk.Entities.Topology
                         // Each assignment of a non-null entity appends fresh inports and outports
                         // folders under this node. The folders of the old entity were removed
                         // above.
-                        inports = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.InportsFolderName }, this,
-                            new Func<int, TreeListNodes, IntermediateTreeNode>((treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                        inports = TreeList.AppendNode(new object[] { Resources.InportsFolderName }, this,
+                            (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
                         // OnModifyContextMenu compares the context object to this Tag by
                         // reference, to tell the inports folder from the outports folder.
                         inports.Tag = value.InPorts;
                         // The folder node has to exist before SourceCollection is set. The
                         // collection creates its child nodes under CollectionParentTreeNode.
-                        this.inFramePorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.FramePortsFolderName }, inports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelistId, treelistOwner, this.inFramePorts)));
+                        this.inFramePorts.CollectionParentTreeNode = TreeList.AppendNode(new object[] { Resources.FramePortsFolderName }, inports,
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelistId, treelistOwner, this.inFramePorts));
                         this.inFramePorts.SourceCollection = value.IncomingFramePorts;
                         // OnModifyContextMenu matches this Tag against the entity's port lists by
                         // reference, to choose which single add command to offer.
                         this.inFramePorts.CollectionParentTreeNode.Tag = value.IncomingFramePorts;
-                        this.inPduPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.IPduPortsFolderName }, inports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelistId, treelistOwner, this.inPduPorts)));
+                        this.inPduPorts.CollectionParentTreeNode = TreeList.AppendNode(new object[] { Resources.IPduPortsFolderName }, inports,
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelistId, treelistOwner, this.inPduPorts));
                         this.inPduPorts.SourceCollection = value.IncomingIPduPorts;
                         this.inPduPorts.CollectionParentTreeNode.Tag = value.IncomingIPduPorts;
-                        this.inSignalPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.SignalPortsFolderName }, inports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelistId, treelistOwner, this.inSignalPorts)));
+                        this.inSignalPorts.CollectionParentTreeNode = TreeList.AppendNode(new object[] { Resources.SignalPortsFolderName }, inports,
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelistId, treelistOwner, this.inSignalPorts));
                         this.inSignalPorts.SourceCollection = value.IncomingSignalPorts;
                         this.inSignalPorts.CollectionParentTreeNode.Tag = value.IncomingSignalPorts;
 
-                        outports = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.OutportsFolderName }, this,
-                            new Func<int, TreeListNodes, IntermediateTreeNode>((treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                        outports = TreeList.AppendNode(new object[] { Resources.OutportsFolderName }, this,
+                            (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
                         outports.Tag = value.OutPorts;
-                        this.outFramePorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.FramePortsFolderName }, outports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelistId, treelistOwner, this.outFramePorts)));
+                        this.outFramePorts.CollectionParentTreeNode = TreeList.AppendNode(new object[] { Resources.FramePortsFolderName }, outports,
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<FramePortValueTreeNode, FramePortValue>(treelistId, treelistOwner, this.outFramePorts));
                         this.outFramePorts.SourceCollection = value.OutgoingFramePorts;
                         this.outFramePorts.CollectionParentTreeNode.Tag = value.OutgoingFramePorts;
-                        this.outPduPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.IPduPortsFolderName }, outports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelistId, treelistOwner, this.outPduPorts)));
+                        this.outPduPorts.CollectionParentTreeNode = TreeList.AppendNode(new object[] { Resources.IPduPortsFolderName }, outports,
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<IPduPortValueTreeNode, IPduPortValue>(treelistId, treelistOwner, this.outPduPorts));
                         this.outPduPorts.SourceCollection = value.OutgoingIPduPorts;
                         this.outPduPorts.CollectionParentTreeNode.Tag = value.OutgoingIPduPorts;
-                        this.outSignalPorts.CollectionParentTreeNode = (EntityTreeNodeBase)TreeList.AppendNode(new object[] { Resources.SignalPortsFolderName }, outports,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>>((treelistId, treelistOwner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelistId, treelistOwner, this.outSignalPorts)));
+                        this.outSignalPorts.CollectionParentTreeNode = TreeList.AppendNode(new object[] { Resources.SignalPortsFolderName }, outports,
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<SignalPortValueTreeNode, SignalPortValue>(treelistId, treelistOwner, this.outSignalPorts));
                         this.outSignalPorts.SourceCollection = value.OutgoingSignalPorts;
                         this.outSignalPorts.CollectionParentTreeNode.Tag = value.OutgoingSignalPorts;
 

@@ -266,9 +266,8 @@ namespace torneTec.SystemDesk.Entities.Topology
         private CommunicationClusterValue FindReferencedCluster()
         {
             // search upwards to find the first tree node referencing a cluster
-            EntityTreeNodeBase parent = (EntityTreeNodeBase) Parent;
-            // The walk climbs until it reaches the tree root, where Parent is null. Any ancestor
-            // that is not an EntityTreeNodeBase makes the cast throw.
+            EntityTreeNodeBase parent = Parent;
+            // The walk climbs until it reaches the tree root, where Parent is null.
             while ( parent != null )
             {
                 CommunicationClusterValueTreeNode clusterTreeNode = parent as CommunicationClusterValueTreeNode;
@@ -279,7 +278,7 @@ namespace torneTec.SystemDesk.Entities.Topology
                     return clusterTreeNode.Entity;
                 }
 
-                parent = (EntityTreeNodeBase) parent.Parent;
+                parent = parent.Parent;
             }
 
             // no CommunicationClusterValueTreeNode above found

@@ -240,10 +240,10 @@ namespace torneTec.SystemDesk.Entities.Topology
                   // Insertion of frameTriggerings.
                   if (value.GetType() != typeof(PhysicalChannelValue))
                   {
-                     this.frameTriggeringsNode = (IntermediateTreeNode)this.TreeList.AppendNode(
+                     this.frameTriggeringsNode = this.TreeList.AppendNode(
                                                          new object[] { Resources.FrameTriggeringsFolderName },
                                                          this,
-                                                         new System.Func<int, DevExpress.XtraTreeList.Nodes.TreeListNodes, IntermediateTreeNode>((int treelistId, DevExpress.XtraTreeList.Nodes.TreeListNodes treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                                                         (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
 
                      // The frame list gets its Owner here, not in the constructor as the PDU and
                      // signal lists do, so it only has an owner when its folder exists.
@@ -256,19 +256,19 @@ namespace torneTec.SystemDesk.Entities.Topology
                   }
 
                   // Insertion of pduTriggerings.
-                  this.pduTriggeringsNode = (IntermediateTreeNode)this.TreeList.AppendNode(
+                  this.pduTriggeringsNode = this.TreeList.AppendNode(
                                                   new object[] { Resources.IPduTriggeringsFolderName },
                                                   this,
-                                                  new System.Func<int, DevExpress.XtraTreeList.Nodes.TreeListNodes, IntermediateTreeNode>((int treelistId, DevExpress.XtraTreeList.Nodes.TreeListNodes treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                                                  (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
 
                   this.iPduTriggerings.CollectionParentTreeNode = this.pduTriggeringsNode;
                   this.iPduTriggerings.SourceCollection = value.IPduTriggerings;
 
                   // Insertion of signalTriggerings.
-                  this.signalTriggeringsNode = (IntermediateTreeNode)this.TreeList.AppendNode(
+                  this.signalTriggeringsNode = this.TreeList.AppendNode(
                                                      new object[] { Resources.ISignalTriggeringsFolderName },
                                                      this,
-                                                     new System.Func<int, DevExpress.XtraTreeList.Nodes.TreeListNodes, IntermediateTreeNode>((int treelistId, DevExpress.XtraTreeList.Nodes.TreeListNodes treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner)));
+                                                     (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
                 
                   this.iSignalTriggerings.CollectionParentTreeNode = this.signalTriggeringsNode;
                   this.iSignalTriggerings.SourceCollection = value.ISignalTriggerings;

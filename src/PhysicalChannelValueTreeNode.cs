@@ -164,20 +164,20 @@ namespace torneTec.SystemDesk.Entities.Topology
             // an Owner or a source. Only derived channel types list frame triggerings.
             if (value.GetType() != typeof(PhysicalChannelValue))
             {
-              frameTriggeringsNode = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.FrameTriggeringsFolderName },
+              frameTriggeringsNode = TreeList.AppendNode(new object[] { Resources.FrameTriggeringsFolderName },
               this, (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
               frameTriggerings.Owner = this;
               frameTriggerings.CollectionParentTreeNode = frameTriggeringsNode;
               frameTriggerings.SourceCollection = value.FrameTriggerings;
             }
 
-            pduTriggeringsNode = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.IPduTriggeringsFolderName },
+            pduTriggeringsNode = TreeList.AppendNode(new object[] { Resources.IPduTriggeringsFolderName },
               this, (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
             pduTriggerings.Owner = this;
             pduTriggerings.CollectionParentTreeNode = pduTriggeringsNode;
             pduTriggerings.SourceCollection = value.IPduTriggerings;
 
-            signalTriggeringsNode = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.ISignalTriggeringsFolderName },
+            signalTriggeringsNode = TreeList.AppendNode(new object[] { Resources.ISignalTriggeringsFolderName },
               this, (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
             signalTriggerings.Owner = this;
             signalTriggerings.CollectionParentTreeNode = signalTriggeringsNode;
@@ -187,7 +187,7 @@ namespace torneTec.SystemDesk.Entities.Topology
             // linScheduleTablesNode stays null and linScheduleTables.Owner is never set.
             if (value is LinPhysicalChannelValue)
             {
-              linScheduleTablesNode = (IntermediateTreeNode)TreeList.AppendNode(new object[] { Resources.ScheduleTablesFolderName },
+              linScheduleTablesNode = TreeList.AppendNode(new object[] { Resources.ScheduleTablesFolderName },
                 this, (treelistId, treelistOwner) => new IntermediateTreeNode(treelistId, treelistOwner));
               linScheduleTables.Owner = this;
               linScheduleTables.CollectionParentTreeNode = linScheduleTablesNode;

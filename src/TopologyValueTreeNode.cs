@@ -233,11 +233,10 @@ namespace torneTec.SystemDesk.Entities.Topology
                     if (value != null)
                     {
                         CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue> clustersNode =
-                            (CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>)TreeList.AppendNode(
+                            TreeList.AppendNode(
                             new object[] { Properties.Resources.ClustersFolderName },
                             this,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>>(
-                                (treelistId, treelistOwner) => new CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>(treelistId, treelistOwner, clusters)));
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<CommunicationClusterValueTreeNode, CommunicationClusterValue>(treelistId, treelistOwner, clusters));
                         clusters.CollectionParentTreeNode = clustersNode;
                         // The source collection is bound only after the folder node exists and has
                         // been assigned as CollectionParentTreeNode, so that children created from
@@ -250,11 +249,10 @@ namespace torneTec.SystemDesk.Entities.Topology
                         clustersNode.AttachToPasteEventHandler(PasteCluster);
 
                         CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue> ecusNode =
-                            (CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>)TreeList.AppendNode(
+                            TreeList.AppendNode(
                             new object[] { Properties.Resources.EcusFolderName },
                             this,
-                            new Func<int, TreeListNodes, CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>>(
-                                (treelistId, treelistOwner) => new CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>(treelistId, treelistOwner, ecus)));
+                            (treelistId, treelistOwner) => new CollectionParentTreeNode<EcuInstanceValueTreeNode, EcuInstanceValue>(treelistId, treelistOwner, ecus));
                         ecus.CollectionParentTreeNode = ecusNode;
                         ecus.SourceCollection = value.Ecus;
                         // Paste onto the ECUs folder is gated by CanPasteEcu and handled by

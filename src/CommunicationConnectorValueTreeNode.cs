@@ -657,9 +657,7 @@ namespace torneTec.SystemDesk.Entities.Topology
         }
 
         IPduPortValue AddOutPduPort () {
-
-            IPduPortValue ipduPort = this.Entity.AddNewOutgoingIPduPort();
-            return ipduPort;
+            return this.Entity.AddNewOutgoingIPduPort();
         }
 
         SignalPortValue AddOutSignalPort () {

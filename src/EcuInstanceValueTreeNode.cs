@@ -797,12 +797,11 @@ namespace torneTec.SystemDesk.Entities.Topology
         {
             // The helper duplicates the element, and the callback adds the duplicate through
             // TryAddConnector, whose result becomes the overall result.
-            ElementCheckResult result = CutCopyPasteHelper.CopyAndPaste(element, Entity, (item) =>
+            return CutCopyPasteHelper.CopyAndPaste(element, Entity, (item) =>
             {
                 return Entity.TryAddConnector(item as CommunicationConnectorValue);
             }
             );
-            return result;
         }
 
         void CopyCommunicationConnectorValue(CommunicationConnectorValue element)
@@ -818,7 +817,7 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         ElementCheckResult MoveCommunicationConnectorValueInternal(CommunicationConnectorValue element)
         {
-            ElementCheckResult result = CutCopyPasteHelper.CutAndPaste(element, Entity, (item) =>
+            return CutCopyPasteHelper.CutAndPaste(element, Entity, (item) =>
             {
                 ElementCheckResult checkResult = ElementCheckResult.Empty;
                 CommunicationConnectorValue connector = item as CommunicationConnectorValue;
@@ -839,7 +838,6 @@ namespace torneTec.SystemDesk.Entities.Topology
                 return checkResult;
             }
             );
-            return result;
         }
 
         void MoveCommunicationConnectorValue(CommunicationConnectorValue element)
@@ -853,12 +851,11 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         ElementCheckResult CopyCommunicationControllerValueInternal(CommunicationControllerValue element)
         {
-            ElementCheckResult result = CutCopyPasteHelper.CopyAndPaste(element, Entity, (item) =>
+            return CutCopyPasteHelper.CopyAndPaste(element, Entity, (item) =>
             {
                 return Entity.TryAddCommunicationController(item as CommunicationControllerValue);
             }
             );
-            return result;
         }
 
         void CopyCommunicationControllerValue(CommunicationControllerValue element)
@@ -872,7 +869,7 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         ElementCheckResult MoveCommunicationControllerValueInternal(CommunicationControllerValue element)
         {
-            ElementCheckResult result = CutCopyPasteHelper.CutAndPaste(element, Entity, (item) =>
+            return CutCopyPasteHelper.CutAndPaste(element, Entity, (item) =>
             {
                 ElementCheckResult checkResult = ElementCheckResult.Empty;
                 CommunicationControllerValue controller = item as CommunicationControllerValue;
@@ -888,7 +885,6 @@ namespace torneTec.SystemDesk.Entities.Topology
                 return checkResult;
             }
             );
-            return result;
         }
 
         void MoveCommunicationControllerValue(CommunicationControllerValue element)

@@ -731,10 +731,9 @@ namespace torneTec.SystemDesk.Entities.Topology
         {
             // The copy is added with TryAddEcu on this topology; the returned result carries the
             // message for a refused add.
-            ElementCheckResult result = CutCopyPasteHelper.CopyAndPaste(element,
+            return CutCopyPasteHelper.CopyAndPaste(element,
                                                                       Entity,
                                                                       item => Entity.TryAddEcu(item as EcuInstanceValue));
-            return result;
         }
 
         private void CopyEcuInstanceValue(EcuInstanceValue element)
@@ -748,7 +747,7 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         private ElementCheckResult MoveEcuInstanceValueInternal(EcuInstanceValue element)
         {
-            ElementCheckResult result = CutCopyPasteHelper.CutAndPaste(element,
+            return CutCopyPasteHelper.CutAndPaste(element,
                                                                      Entity,
                                                                      delegate(BaseElement item)
                                                                      {
@@ -772,7 +771,6 @@ namespace torneTec.SystemDesk.Entities.Topology
                                                                          }
                                                                          return moveResult;
                                                                      });
-            return result;
         }
 
         private void MoveEcuInstanceValue(EcuInstanceValue element)
@@ -786,10 +784,9 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         private ElementCheckResult CopyCommunicationClusterValueInternal(CommunicationClusterValue element)
         {
-            ElementCheckResult result = CutCopyPasteHelper.CopyAndPaste(element,
+            return CutCopyPasteHelper.CopyAndPaste(element,
                                                            Entity,
                                                            item => Entity.TryAddCluster(item as CommunicationClusterValue));
-            return result;
         }
 
         private void CopyCommunicationClusterValue(CommunicationClusterValue element)
@@ -803,7 +800,7 @@ namespace torneTec.SystemDesk.Entities.Topology
 
         private ElementCheckResult MoveCommunicationClusterValueInternal(CommunicationClusterValue element)
         {
-            ElementCheckResult result = CutCopyPasteHelper.CutAndPaste(element,
+            return CutCopyPasteHelper.CutAndPaste(element,
                                                                      Entity,
                                                                      delegate(BaseElement item)
                                                                      {
@@ -826,7 +823,6 @@ namespace torneTec.SystemDesk.Entities.Topology
                                                                          }
                                                                          return moveResult;
                                                                      });
-            return result;
         }
 
         private void MoveCommunicationClusterValue(CommunicationClusterValue element)
